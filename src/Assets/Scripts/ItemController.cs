@@ -257,7 +257,7 @@ public class ItemController : MonoBehaviour
 			}
 		}
 	}
-	public void SetGage(byte to)
+	public void SetGage(int to)
 	{
 		iTween.MoveAdd(gameObject, iTween.Hash("y", 40f, "time", 0.4f, "easetype", iTween.EaseType.easeInOutQuad));
 		
@@ -314,7 +314,7 @@ public class ItemController : MonoBehaviour
 		}
 	}
 
-	float GetGageFloat(byte num )
+	float GetGageFloat(int num )
 	{
 		if(num <= 0) return 0.25f;
 		byte expSum = 0;

@@ -1133,7 +1133,7 @@ public class Data : MonoBehaviour {
 	}
 
 	//エフェクト生成
-	public static void PlayEffectAtt(EFF_MOVE move, int userID, Vector3 pos,float rotf,float sclf , Transform tr1,Transform tr2) {
+	public static void PlayEffectAtt(EFF_MOVE move, int userID, Vector3 pos,float rotf,float sclf , Transform tr1,Transform tr2 = null) {
 		//エフェクト用意(2048バイトを上限（すぐ使うデータを持ってくるとは限らないとして+64"　アップ中の概念がないので、64個くらい上限あればいいのか）
 		Vector3 rot = new Vector3(0,0,rotf);
 		Vector3 scl = new Vector3(sclf,sclf,sclf);

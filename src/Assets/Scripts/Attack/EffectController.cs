@@ -1,4 +1,5 @@
 using UnityEngine;
+using STEP = Block.STEP;
 
 public class EffectController : MonoBehaviour
 {
