@@ -291,6 +291,7 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string name) => children.Find(c => c.gameObject.name == name);
+		public bool IsChildOf(Transform p) => this == p || (_parent != null && _parent.IsChildOf(p));
 		public int childCount => children.Count;
 		public Transform GetChild(int i) => children[i];
 
