@@ -34,8 +34,7 @@ public static class Game {
 	public static void Build(){
 		Host.Reset();
 		//新しく起動したときと同じにする
-		typeof(Data).TypeInitializer.Invoke(null, null);
-		typeof(Sound).TypeInitializer.Invoke(null, null);
+		Fresh(typeof(Data), typeof(Sound));
 
 		//プレハブ
 		GameObject block = Host.Asset("Prefabs/Block00", false, typeof(SpriteRenderer), typeof(BlockController));
@@ -47,7 +46,7 @@ public static class Game {
 		Host.Asset("Enemys/mon0", true, typeof(SpriteRenderer), typeof(BlockRoot));
 
 		//カメラ
-		GameObject cam = new GameObject("Main Camera", typeof(Camera), typeof(ScreenOverlay));
+		GameObject cam = new GameObject("Main Camera", typeof(Camera), typeof(ScreenOverlay), typeof(CameraController));
 		cam.tag = "MainCamera";
 		GameObject back = Child("BattleBack", cam, typeof(SpriteRenderer));
 		//プレイヤー
@@ -71,6 +70,21 @@ public static class Game {
 		sys.AddComponent<TMXLoader>();
 		sys.AddComponent<UnityAdsController>();
 		sys.SetActive(true);
+	}
+
+	//static変数を起動したときの値に戻す（最初に覚えておく）
+	static Dictionary<FieldInfo, object> initial;
+	static void Fresh(params Type[] types){
+		if(initial != null){
+			foreach(KeyValuePair<FieldInfo, object> v in initial){ v.Key.SetValue(null, v.Value); }
+			return;
+		}
+		initial = new Dictionary<FieldInfo, object>();
+		foreach(Type t in types){
+			foreach(FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)){
+				if(!f.IsLiteral){ initial[f] = f.GetValue(null); }
+			}
+		}
 	}
 
 	static GameObject Child(string name, GameObject parent, params Type[] types){
@@ -240,7 +254,10 @@ public static class Game {
 	}
 	//ゲームが次の操作を待つまで（演出、メッセージ、バトルの入り。長くても30秒）
 	static void Ready(){
-		for(int i = 0; i < 1800 && !Host.quit && Busy(); i++){ Host.Step(); }
+		int i = 0;
+		for(; i < 1800 && !Host.quit && Busy(); i++){ Host.Step(); }
+		//メッセージが出るまで
+		if(i > 0){ Frames(FRAMES); }
 	}
 	static bool Busy(){
 		EventRoot e = Data.eventroot;
@@ -294,6 +311,7 @@ public static class Game {
 			Host.KeyDown(w[1]);
 			Frames(FRAMES);
 			Host.KeyUp(w[1]);
+			Ready();
 			return string.Empty;
 		case "wait":
 			if(w.Length < 2){ return "wait SECONDS"; }

@@ -8,6 +8,8 @@ namespace UnityEngine
 	{
 		internal static List<(Object obj, float due)> destroys = new List<(Object, float)>();
 		public static bool quit;
+		// what the scripts threw: as in Unity, logged and the frame goes on
+		public static List<Exception> errors = new List<Exception>();
 
 		// one frame: Start, Update, coroutines, tweens, due Destroys
 		public static void Step()
@@ -15,19 +17,23 @@ namespace UnityEngine
 			Time.time += Time.deltaTime;
 			var list = MonoBehaviour.all.ToArray();
 			foreach(var m in list){
-				if(Live(m) && !m.started){ m.started = true; m.Call("Start"); }
+				if(Live(m) && !m.started){ m.started = true; Try(() => m.Call("Start")); }
 			}
 			foreach(var m in list){
-				if(Live(m) && m.started) m.DoUpdate();
+				if(Live(m) && m.started) Try(m.DoUpdate);
 			}
 			foreach(var m in list){
 				if(m.coroutines.Count == 0) continue;
 				if(m.destroyed || !m.gameObject.activeInHierarchy){ m.coroutines.Clear(); continue; }
 				foreach(var co in m.coroutines.ToArray()){
-					if(co.Due && !co.Step()) m.coroutines.Remove(co);
+					Try(() => {
+						bool keep = false;
+						try{ keep = !co.Due || co.Step(); }
+						finally{ if(!keep) m.coroutines.Remove(co); }
+					});
 				}
 			}
-			iTween.StepAll();
+			Try(iTween.StepAll);
 			foreach(var d in destroys.ToArray()){
 				if(d.due > Time.time + 1e-5f) continue;
 				destroys.Remove(d);
@@ -43,6 +49,16 @@ namespace UnityEngine
 			MonoBehaviour.all.RemoveAll(m => m.destroyed);
 			Input.down.Clear();
 			Input.mouseDown = false;
+		}
+		static void Try(Action a)
+		{
+			try{
+				a();
+			}catch(Exception e){
+				if(e is System.Reflection.TargetInvocationException t && t.InnerException != null) e = t.InnerException;
+				errors.Add(e);
+				Console.Error.WriteLine("error: " + e);
+			}
 		}
 		static bool Live(MonoBehaviour m) => !m.destroyed && m.enabled && m.gameObject.activeInHierarchy;
 
@@ -79,6 +95,7 @@ namespace UnityEngine
 			Screen.width = 720;
 			Screen.height = 1280;
 			PlayerPrefs.Forget();
+			errors.Clear();
 			quit = false;
 		}
 	}

@@ -1,0 +1,41 @@
+using UnityEngine;
+using Xunit;
+
+public class BattleTests {
+	//46,2から最初の迷宮の部屋(41,5)に入る
+	static void IntoFirstDungeon(Play p){
+		p.Walk("left", 4);
+		p.Walk("down", 3);
+		p.Do("swipe left");
+	}
+
+	[Fact]
+	public void FlingingBreaksTheEnemiesAndVictoryPaysAndGrowsTheEquipment(){
+		using(Play p = new Play()){
+			p.Field();
+			Data.sd.item[21] = 28;//次の勝利で剣がレベルアップ
+			int maxmp = Data.sd.maxmp;
+			IntoFirstDungeon(p);
+			Assert.Equal(STATE.BATTLE, Data.is_state);
+			Assert.Contains("enemy 0:", p.Look);
+			int blocks = Data.Enemy[0].block_num + Data.Enemy[1].block_num;
+			p.Do("drag 0 300", "drag -250 -100");
+			Assert.True(Data.Enemy[0].block_num + Data.Enemy[1].block_num < blocks);
+			uint gold = Data.sd.gold;
+			p.Fight();
+			Assert.Equal(STATE.EVENT_1, Data.is_state);
+			Assert.Contains("gold!", p.Look);
+			Assert.True(Data.sd.gold > gold);
+			p.Do("tap");
+			Assert.Contains("grew stronger!", p.Look);
+			p.Do("tap");
+			Assert.Contains("is now Lv2!", p.Look);
+			Assert.Equal(maxmp + 2, Data.sd.maxmp);
+			p.Taps();
+			Assert.Equal(STATE.FIELD, Data.is_state);
+			Assert.Equal(41, Data.PosX);
+			Assert.True(Data.sd.item[105] > 2);
+			Assert.True(Data.sd.break_num >= 2);
+		}
+	}
+}

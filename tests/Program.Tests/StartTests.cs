@@ -1,0 +1,19 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests {
+	[Fact]
+	public void NewGameRunsTheOpeningAndALaterStartContinuesFromTheSave(){
+		using(Play p = new Play()){
+			Assert.Contains("Long ago the world was broken into blocks.", p.Look);
+			Assert.Equal(STATE.EVENT_1, Data.is_state);
+			p.Field().Do("swipe right");
+			Assert.Equal(47, Data.PosX);
+			p.Do("quit");
+			p.Start();
+			Assert.Contains("Welcome back.", p.Look);
+			Assert.Equal(47, Data.PosX);
+			Assert.Equal(2, Data.PosY);
+		}
+	}
+}
