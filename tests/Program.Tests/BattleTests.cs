@@ -38,4 +38,49 @@ public class BattleTests {
 			Assert.True(Data.sd.break_num >= 2);
 		}
 	}
+
+	[Fact]
+	public void TapCastsTheWeaponSkillForMpAndFullSpGivesPowerMode(){
+		using(Play p = new Play()){
+			p.Field();
+			Data.sd.sp_skill = 10000;
+			IntoFirstDungeon(p);
+			int cost = Data.SkillCost(Data.csv_item[Data.sd.equip[0]].ETC);
+			p.Do("tap");
+			Assert.Equal(50 - cost, Data.sd.mp);
+			Assert.True(p.Look.Contains("【Rush(MP" + cost), p.Look);
+			Data.sd.mp = 0;
+			p.Do("tap");
+			Assert.Contains("Not enough MP", p.Look);
+			Assert.Contains("inn_button", p.Look);
+			p.Do("press inn_button");
+			Assert.Equal(4, Data.playercontroller.PowUpType);
+			Assert.Equal(0, Data.sd.sp_skill);
+		}
+	}
+
+	[Fact]
+	public void TheArrowButtonRetreatsAndZeroHpSendsTheHeroBack(){
+		using(Play p = new Play()){
+			p.Field();
+			IntoFirstDungeon(p);
+			p.Do("press zoom_button");
+			Assert.Equal(STATE.FIELD, Data.is_state);
+			Assert.Equal(42, Data.PosX);
+			Assert.Equal(5, Data.PosY);
+			Assert.DoesNotContain("enemy", p.Look);
+			p.Do("swipe left");
+			Assert.Equal(STATE.BATTLE, Data.is_state);
+			Data.sd.hp = 1;
+			for(int i = 0; i < 30 && Data.is_state == STATE.BATTLE; i++){ p.Do("wait 1"); }
+			Assert.Equal(0, Data.sd.hp);
+			p.Do("wait 3");
+			Assert.Equal(STATE.FIELD, Data.is_state);
+			Assert.Equal(42, Data.PosX);
+			//弱っていると迷宮に入れない
+			p.Do("swipe left");
+			Assert.Equal(42, Data.PosX);
+			Assert.Contains("Your HP is too low", p.Look);
+		}
+	}
 }

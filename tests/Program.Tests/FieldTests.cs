@@ -24,9 +24,9 @@ public class FieldTests {
 			p.Field();
 			p.Do("swipe up");
 			Assert.Contains("Rest at the inn when you are hurt.", p.Look);
-			p.Do("tap", "swipe down", "swipe left");
+			p.Do("tap", "swipe down", "swipe down");
 			Assert.Contains("West: the sealed dungeon.", p.Look);
-			p.Do("swipe down");
+			p.Do("swipe left");
 			Assert.Equal(1, Data.sd.item[23]);//宝箱の剣
 			Assert.Contains("New weapon: Bronze Sword", p.Look);
 			p.Do("tap", "swipe up", "swipe left");

@@ -41,6 +41,23 @@ public class Play : IDisposable {
 	public void Taps(int max = 12){
 		for(int i = 0; i < max && Data.is_state == STATE.EVENT_1; i++){ Do("tap"); }
 	}
+	//Deleteキーで敵を壊して勝ち、報酬を送る
+	public void Win(){
+		for(int i = 0; i < 10 && Data.is_state == STATE.BATTLE; i++){ Do("key Delete"); }
+		Taps();
+	}
+	//スタート(46,2)から道(47,5)へ
+	public void ToRoad(){
+		Do("swipe down", "swipe right", "swipe down", "swipe down");
+	}
+	//標準出力に出たもの（open: share: ad shown）
+	public string Printed(params string[] commands){
+		System.IO.TextWriter old = Console.Out;
+		System.IO.StringWriter w = new System.IO.StringWriter();
+		Console.SetOut(w);
+		try{ Do(commands); }finally{ Console.SetOut(old); }
+		return w.ToString();
+	}
 
 	public void Dispose(){
 		Assert.Empty(Host.errors);
