@@ -261,7 +261,7 @@ public static class Game {
 	}
 	static bool Busy(){
 		EventRoot e = Data.eventroot;
-		return Data.playercontroller.time > 0 || Data.is_state == STATE.BATTLE_START || e.step >= 20 ||
+		return Data.playercontroller.time > 0 || Data.is_state == STATE.BATTLE_START || e.step >= 20 || e.step == 6 || e.step == 7 || e.step == 10 ||
 			((Data.is_state == STATE.EVENT_1 || e.step != 0) && !e.next_ok && !(ui.isYesNo() && no_button.interactable));
 	}
 

@@ -7,7 +7,10 @@ public class StartTests {
 		using(Play p = new Play()){
 			Assert.Contains("Long ago the world was broken into blocks.", p.Look);
 			Assert.Equal(STATE.EVENT_1, Data.is_state);
-			p.Field().Do("swipe right");
+			p.Do("tap");//演出のあと
+			Assert.Equal("bgm_hutuu", Sound.nowBgm);
+			Assert.Contains("Shall I tell you how to play?", p.Look);
+			p.Do("press NO_button", "tap", "swipe right");
 			Assert.Equal(47, Data.PosX);
 			p.Do("quit");
 			p.Start();
