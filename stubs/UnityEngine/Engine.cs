@@ -23,7 +23,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 		public static bool GetKey(KeyCode key) => held.Contains(key.ToString().ToLowerInvariant());
-		public static bool GetKey(string name) => held.Contains(name.ToLowerInvariant());
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key.ToString().ToLowerInvariant());
 		public static bool GetKeyDown(string name) => down.Contains(name.ToLowerInvariant());
 	}

@@ -259,7 +259,6 @@ namespace UnityEngine
 		public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 		public Vector3 localScale { get => ls; set => ls = value; }
 		public Transform parent { get => _parent; set => SetParent(value, true); }
-		public Transform root => _parent == null ? this : _parent.root;
 
 		public Vector3 position
 		{
