@@ -69,6 +69,34 @@ public class TownTests {
 	}
 
 	[Fact]
+	public void TheInnButtonGivesPowerWhenTooWeakAndGoldAfterAWhileAway(){
+		using(Play p = new Play()){
+			p.Field();
+			Data.sd.move_num = 30;
+			Data.sd.inn_time = System.DateTime.Now.Ticks - 2000 * 10000000L;
+			p.Walk("left", 4);
+			p.Walk("down", 3);
+			Data.sd.hp = 5;
+			p.Do("swipe left");
+			Assert.Contains("Your HP is too low", p.Look);
+			Assert.Equal(3, Data.is_bonus);
+			p.Do("press inn_button");
+			Assert.Equal(50, Data.sd.hp);
+			Assert.Equal(10000, Data.sd.sp_skill);
+			//しばらく離れていたら
+			Data.sd.neko_time = System.DateTime.Now.Ticks - 600 * 10000000L;
+			Data.save();
+			p.Start();
+			p.Do("tap");
+			Assert.Equal(1, Data.is_bonus);
+			uint gold = Data.sd.gold;
+			p.Do("press inn_button");
+			Assert.True(Data.sd.gold > gold);
+			Assert.Contains("While you were away you earned", p.Look);
+		}
+	}
+
+	[Fact]
 	public void AfterANewJourneyTheInnOpensTheEndlessDungeon(){
 		using(Play p = new Play()){
 			p.Field().Do("swipe right");
