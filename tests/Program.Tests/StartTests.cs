@@ -17,6 +17,11 @@ public class StartTests {
 			Assert.Contains("Welcome back.", p.Look);
 			Assert.Equal(47, Data.PosX);
 			Assert.Equal(2, Data.PosY);
+			for(int i = 0; i < 2; i++){//続きからの開始は心を増やさない
+				p.Do("tap", "quit");
+				p.Start();
+				Assert.Equal(0, Data.sd.event_num);
+			}
 		}
 	}
 }
