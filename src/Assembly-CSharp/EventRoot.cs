@@ -661,6 +661,7 @@ public class EventRoot : MonoBehaviour {
 					if (Data.sd == null) {Data.ReStart(0);}
 					
 				}
+				Data.ResetFlag(8393);
 				Data.SetFlag(8402);
 				Data.eventroot.is_story = 2;
 				Data.eventroot.DirectEvent(6);

@@ -56,6 +56,8 @@ public class SettingsTests {
 			p.Do("press sub_menu_base", "press sub_menu_option", "press NO_button", "press YES_button");
 			Assert.Equal(1, Data.sd.etc[0]);
 			Assert.Contains("Good morning. I am Tista your guide.", p.Look);
+			p.Field().Do("swipe right");//同じ起動のまま歩ける
+			Assert.Equal(47, Data.PosX);
 			p.Start();
 			p.Do("tap");
 			Data.sd.gold = 5;
