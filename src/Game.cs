@@ -48,6 +48,7 @@ public static class Game {
 		//カメラ
 		GameObject cam = new GameObject("Main Camera", typeof(Camera), typeof(ScreenOverlay), typeof(CameraController));
 		cam.tag = "MainCamera";
+		cam.GetComponent<Camera>().fieldOfView = 85f;//敵の並びがどれも舞台に収まる広さ
 		GameObject back = Child("BattleBack", cam, typeof(SpriteRenderer));
 		//プレイヤー
 		GameObject player = new GameObject("Player", typeof(PlayerController), typeof(TrailRenderer));

@@ -40,6 +40,30 @@ public class BattleTests {
 	}
 
 	[Fact]
+	public void EveryEnemyOfTheFirstDungeonStandsInsideTheStage(){
+		using(Play p = new Play()){
+			p.Field();
+			p.Walk("left", 4);
+			p.Walk("down", 3);
+			string[] rooms = {"swipe left", "swipe right"};
+			for(int seed = 1; seed <= 8; seed++){
+				if(seed == 5){ p.Do("swipe down", "swipe down"); }//下の部屋(41,7 43,7)へ
+				Random.seed = seed;
+				p.Do(rooms[seed % 2]);
+				Assert.Equal(STATE.BATTLE, Data.is_state);
+				for(int i = 0; i < Data.nEnemyCount; i++){
+					foreach(BlockController b in Data.Enemy[i].gameObject.GetComponentsInChildren<BlockController>()){
+						Assert.InRange(b.transform.position.x, Data.STAGE_LEFT, Data.STAGE_RIGHT);
+						Assert.InRange(b.transform.position.y, Data.STAGE_DOWN, Data.STAGE_UP);
+					}
+				}
+				p.Do("press zoom_button");
+			}
+			Assert.Equal(7, Data.PosY);
+		}
+	}
+
+	[Fact]
 	public void TapCastsTheWeaponSkillForMpAndFullSpGivesPowerMode(){
 		using(Play p = new Play()){
 			p.Field();

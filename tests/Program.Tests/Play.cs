@@ -32,10 +32,12 @@ public class Play : IDisposable {
 	public void Walk(string dir, int n){
 		for(int i = 0; i < n; i++){ Do("swipe " + dir); }
 	}
-	//戦いが終わるまで全部の方向にはじく
+	//戦いが終わるまで狙いの方へはじく
 	public void Fight(int max = 60){
-		string[] drags = {"drag 0 300", "drag -250 -100", "drag 250 -100", "drag 0 -300"};
-		for(int i = 0; i < max && Data.is_state == STATE.BATTLE; i++){ Do(drags[i % 4]); }
+		for(int i = 0; i < max && Data.is_state == STATE.BATTLE; i++){
+			Vector3 d = (Data.PlayerTarget - Data.playercontroller.pos).normalized * 300;
+			Do("drag " + (int)d.x + " " + (int)d.y);
+		}
 	}
 	//メッセージを送り切る
 	public void Taps(int max = 12){
