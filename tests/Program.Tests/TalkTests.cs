@@ -37,6 +37,23 @@ public class TalkTests {
 			p.Do("list 0");
 			Assert.Equal(1, Data.sd.quest_touha);
 			Assert.Equal(1, Data.sd.item[209]);
+			//最初の迷宮のボスを倒す
+			p.Do("press talk_button", "swipe down");
+			for(int i = 0; i < 20 && Data.PosX > 42; i++){ p.Do("swipe left"); }
+			p.Walk("down", 2);
+			p.Do("swipe left");
+			for(int i = 0; i < 30 && Data.Enemy[0].ID != 23; i++){ p.Do("press zoom_button", "swipe left"); }//ボスが出るまで出直す
+			Assert.Equal(23, Data.Enemy[0].ID);
+			p.Win();
+			Assert.Equal(1u, Data.sd.dungeon_num);
+			p.Do("swipe right");
+			p.Walk("up", 2);
+			for(int i = 0; i < 20 && Data.PosX < 54; i++){ p.Do("swipe right"); }
+			p.Do("swipe up", "press talk_button");
+			Assert.Contains("list 2: Beat dungeon bosses: done!", p.Look);
+			p.Do("list 2");
+			Assert.Equal(1, Data.sd.quest_dungeon);
+			Assert.Equal(1, Data.sd.item[232]);//帽子のお守り
 			//クリアのあとの特別な依頼
 			p.Do("press talk_button");
 			Data.SetFlag(8346);
