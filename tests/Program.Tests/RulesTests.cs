@@ -244,6 +244,12 @@ public class RulesTests {
 				p.Taps();
 				Assert.Equal(STATE.FIELD, Data.is_state);
 			}
+			p.Do("press sub_menu_base", "press cards_button", "press Right_button");
+			Assert.Contains("item 2: Rat card", p.Look);//ネズミのカード
+			p.Do("press sub_menu_base");
+			for(int n = 1; n < Data.en.Length; n++){//どのカードも落とした敵の名前
+				if(Data.en[n].NAME != null){ Assert.StartsWith(Data.en[n].NAME + " card==", Data.csv_item[n < 140 ? 252 + n : 373 + n - 140].NAME); }
+			}
 			int drop = System.Array.FindIndex(Data.en, e => e.BMP != 0);
 			Data.nEnemyLast = drop;
 			Data.eventroot.step = 8;
