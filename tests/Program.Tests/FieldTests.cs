@@ -30,7 +30,7 @@ public class FieldTests {
 			Assert.Equal(1, Data.sd.item[23]);//宝箱の剣
 			Assert.Contains("New weapon: Bronze Sword", p.Look);
 			p.Do("tap", "swipe up", "swipe left");
-			Assert.Equal(99999999u + 42, Data.sd.gold);
+			Assert.Equal(42u, Data.sd.gold);
 			Data.sd.mp = 10;
 			Data.sd.hp = 10;
 			p.Do("swipe left");

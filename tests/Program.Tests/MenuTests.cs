@@ -5,7 +5,9 @@ public class MenuTests {
 	[Fact]
 	public void TheEquipmentMenuShowsTheGearEquipsAnotherAndTheStatus(){
 		using(Play p = new Play()){
-			p.Field().Do("swipe right", "press shop_button", "list 0", "press shop_button");
+			p.Field();
+			Data.sd.gold = 1000;
+			p.Do("swipe right", "press shop_button", "list 0", "press shop_button");
 			p.Do("press sword_button");
 			Assert.Contains("item 0: Traveler's Sword x2", p.Look);
 			Assert.Contains("item 4: Copper Sword x1", p.Look);

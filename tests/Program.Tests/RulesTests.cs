@@ -39,7 +39,9 @@ public class RulesTests {
 	[Fact]
 	public void ShopPricesRiseWithPurchasesJourneysAndStockRunsOut(){
 		using(Play p = new Play()){
-			p.Field().Do("swipe right", "press shop_button");
+			p.Field();
+			Data.sd.gold = 1000;
+			p.Do("swipe right", "press shop_button");
 			ListController card = list(3);
 			Assert.Equal(10u, card.CalcGold());
 			p.Do("list 3");

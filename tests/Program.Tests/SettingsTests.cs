@@ -63,7 +63,7 @@ public class SettingsTests {
 			Data.sd.gold = 5;
 			p.Do("press sub_menu_base", "press sub_menu_option", "press YES_button");
 			Assert.Equal(0, Data.sd.etc[0]);//セーブは消えた
-			Assert.Equal(99999999u, Data.sd.gold);
+			Assert.Equal(0u, Data.sd.gold);
 			Assert.Equal(46, Data.PosX);
 		}
 	}

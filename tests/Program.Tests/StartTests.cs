@@ -7,6 +7,7 @@ public class StartTests {
 		using(Play p = new Play()){
 			Assert.Contains("Long ago the world was broken into blocks.", p.Look);
 			Assert.Equal(STATE.EVENT_1, Data.is_state);
+			Assert.Equal(0u, Data.sd.gold);//金貨なしで始まる
 			p.Do("tap");//演出のあと
 			Assert.Equal("bgm_hutuu", Sound.nowBgm);
 			Assert.Contains("Shall I tell you how to play?", p.Look);

@@ -12,9 +12,11 @@ public class TownTests {
 	[Fact]
 	public void TheShopSellsOnceRefusesWithoutGoldAndAddsTheSpecialCardLater(){
 		using(Play p = new Play()){
-			p.Field().Do("swipe right", "press shop_button", "list 0");
+			p.Field();
+			Data.sd.gold = 100000000;
+			p.Do("swipe right", "press shop_button", "list 0");
 			Assert.Equal(1, Data.sd.item[22]);
-			Assert.Equal(99999999u - 13, Data.sd.gold);
+			Assert.Equal(100000000u - 13, Data.sd.gold);
 			p.Do("list 1");
 			Assert.Equal(1, Data.sd.item[106]);
 			Assert.Contains("list 0: Copper Sword", p.Look);
@@ -24,7 +26,7 @@ public class TownTests {
 			p.Do("press shop_button", "swipe left");
 			ToEastgate(p);
 			p.Do("press shop_button", "list 0");
-			Assert.Equal(99999999u - 13 - 13 - 99999950, Data.sd.gold);
+			Assert.Equal(100000000u - 13 - 13 - 99999950, Data.sd.gold);
 			p.Do("list 1");
 			Assert.Contains("You don't have enough gold.", p.Look);
 			Assert.Equal(0, Data.sd.item[127]);
@@ -45,11 +47,12 @@ public class TownTests {
 		using(Play p = new Play()){
 			p.Field().Do("swipe right");
 			Data.sd.hp = 20;
+			Data.sd.gold = 1000;
 			p.Do("press inn_button");
 			Assert.Contains("60 gold for a night's rest.", p.Look);
 			p.Do("press YES_button");
 			Assert.Equal(50, Data.sd.hp);
-			Assert.Equal(99999999u - 60, Data.sd.gold);
+			Assert.Equal(1000u - 60, Data.sd.gold);
 			//しばらくぶりに金貨を拾うとボーナス（宿屋のボタンで受け取る）
 			Data.sd.move_num = 30;
 			Data.sd.sub_time = System.DateTime.Now.Ticks - 300 * 10000000L;
@@ -117,10 +120,12 @@ public class TownTests {
 	[Fact]
 	public void TheSmithTempersForGoldAndTheWarSmithResetsOnlyMaxedGear(){
 		using(Play p = new Play()){
-			p.Field().Do("swipe right", "swipe up", "swipe right");
+			p.Field();
+			Data.sd.gold = 1000;
+			p.Do("swipe right", "swipe up", "swipe right");
 			Assert.Contains("290 gold to temper your gear.", p.Look);
 			p.Do("press YES_button");
-			Assert.Equal(99999999u - 290, Data.sd.gold);
+			Assert.Equal(1000u - 290, Data.sd.gold);
 			Assert.Equal(2 + 13, Data.sd.item[21]);
 			Assert.Equal(2 + 6 + 1, Data.sd.item[105]);
 			p.Taps();

@@ -806,7 +806,7 @@ public class Data : MonoBehaviour {
 			sd.event_num = 0;
 			sd.crystal_num = 0;
 			//
-			sd.gold = 99999999;
+			sd.gold = 0;
 			//
 			sd.quest_touha = 0;
 			sd.quest_batlle = 0;
