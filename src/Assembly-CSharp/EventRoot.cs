@@ -880,7 +880,7 @@ public class EventRoot : MonoBehaviour {
 				bool ischack = true;
 				for(int i=0;i<64*64;i++){
 					if(Data.mapdata.layer2_old.Get(i%64,i/64) - 448 == topen){
-						if(Data.GetFlag(i) == 0 && Data.GetFlag(i+4096) == 0 && Data.PosX != i%64 && Data.PosY != i/64){ischack = false;break;}
+						if(Data.GetFlag(i) == 0 && Data.GetFlag(i+4096) == 0 && (Data.PosX != i%64 || Data.PosY != i/64)){ischack = false;break;}
 					}
 				}
 				if(ischack){

@@ -32,6 +32,7 @@ public class TravelTests {
 	public void TheSealGateOpensOnceEveryRoomOfItsDungeonIsWalked(){
 		using(Play p = new Play()){
 			p.Field();
+			Data.mapdata.layer2_old.Set(42, 7, 448);//門と同じ列にもこの地域の場所
 			p.Walk("left", 4);
 			p.Walk("down", 4);
 			Assert.Equal(6, Data.PosY);//封印の門
@@ -40,12 +41,16 @@ public class TravelTests {
 			p.Win();
 			p.Walk("down", 2);
 			p.Win();
+			p.Do("swipe up");
 			p.Walk("right", 2);
+			p.Do("swipe up");
 			p.Win();
-			p.Walk("up", 2);
+			p.Walk("down", 2);
 			p.Win();
+			p.Do("swipe up", "swipe left");
+			Assert.Contains("A seal blocks the way.", p.Look);//(42,7)がまだ
 			Assert.Equal(0, Data.GetFlag(8192 + 100));
-			p.Do("swipe down", "swipe left");
+			p.Do("swipe down", "swipe up");
 			Assert.Contains("The seal of the dungeon breaks!", p.Look);
 			p.Taps();
 			Assert.Equal(1, Data.GetFlag(8192 + 100));
