@@ -52,7 +52,12 @@ public class MenuTests {
 	[Fact]
 	public void TheLogsListTheTalkAndTheSignboardsSeen(){
 		using(Play p = new Play()){
-			p.Field().Do("press sub_menu_base", "press sign_log_button");
+			p.Field();
+			Data.ResetFlag(46 + 3 * 64);//看板をまだ見ていない
+			p.Do("press sub_menu_base", "press sign_log_button");
+			Assert.Equal(STATE.FIELD, Data.is_state);//空なら閉じる
+			Data.SetFlag(46 + 3 * 64);
+			p.Do("press sub_menu_base", "press sign_log_button");
 			Assert.Contains("list 0: Willet", p.Look);
 			p.Do("press sub_menu_base", "press talk_log_button");
 			Assert.Contains("list 0: Guide | How to play", p.Look);

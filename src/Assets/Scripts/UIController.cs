@@ -1009,6 +1009,9 @@ public class UIController : MonoBehaviour
 					Data.is_state=STATE.MENU_1;
 					iTwe(list_pos.anchoredPosition.y,20, 0.3f,iTween.EaseType.easeInOutQuad, "UpdateListMove", "CompleteListMove");
 					OpenMenu=1;
+				}else{
+					MenuNo_next=-1;
+					CloseWindow();
 				}
 			}
 			else if(number==6)
@@ -1040,6 +1043,9 @@ public class UIController : MonoBehaviour
 					Data.is_state=STATE.MENU_1;
 					iTwe(list_pos.anchoredPosition.y,20, 0.3f,iTween.EaseType.easeInOutQuad, "UpdateListMove", "CompleteListMove");
 					OpenMenu=1;
+				}else{
+					MenuNo_next=-1;
+					CloseWindow();
 				}
 				list_menu.GetComponent<GridLayoutGroup>().cellSize=new Vector2(700,220);
 
