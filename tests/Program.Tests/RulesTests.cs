@@ -110,6 +110,13 @@ public class RulesTests {
 			before = enemy.block_num;
 			enemy.RandamBreak(4);
 			Assert.Equal(before - 4, enemy.block_num);
+			//重ねたブロックは一枚ずつはがれてから壊れる
+			BlockController layered = blocks.First(b => b.type == Block.TYPE.FLAT && b.step != Block.STEP.DEAD);
+			layered.type = Block.TYPE.DAMAGE_01;
+			Assert.False(layered.HitBlock(1));
+			Assert.Equal(Block.TYPE.NORMAL, layered.type);
+			layered.HitBlock(1);
+			Assert.Equal(before - 5, enemy.block_num);
 		}
 	}
 

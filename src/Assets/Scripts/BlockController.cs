@@ -253,7 +253,7 @@ public class BlockController : MonoBehaviour {
 		}
 		else
 		{
-			if(type >= Block.TYPE.DAMAGE_04)
+			if(type >= Block.TYPE.DAMAGE_04 && type <= Block.TYPE.DAMAGE_01)
 			{
 				switch(type)
 				{
