@@ -1096,7 +1096,7 @@ public class EffectController : MonoBehaviour
 			}
 			if (movetype == EFF_MOVE.GOLD_GET || movetype == EFF_MOVE.GEM_GET)
 			{
-				target_pos = Camera.main.transform.position + new Vector3(1.6f, 3.6f, 0f) * (Camera.main.transform.position.z / -4f);
+				target_pos = Camera.main.transform.position + new Vector3(movetype == EFF_MOVE.GEM_GET ? -1.6f : 1.6f, 3.6f, 0f) * (Camera.main.transform.position.z / -4f);
 				Vector3 toGoal = target_pos - base.transform.position;
 				toGoal.z = 0f;
 				float distance = toGoal.magnitude;
