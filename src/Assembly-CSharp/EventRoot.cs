@@ -99,7 +99,7 @@ public class EventRoot : MonoBehaviour {
 					if (Data.Bonus_DamageCount == 0) {mess += "Miss★     ";}
 					else {mess += "Damage☆     ";}
 					// タイム
-					if (Data.Bonus_BattleTime < (25.0f + 25.0f * battle_num_max)) {mess += "Time★     ";}
+					if (Data.Bonus_BattleTime < (20.0f + 20.0f * battle_num_max)) {mess += "Time★     ";}
 					else {mess += "Time☆     ";}
 					// スキル
 					if(Data.Bonus_UseSkill != 0){mess += "Skill★\n";}
@@ -1352,8 +1352,8 @@ public class EventRoot : MonoBehaviour {
 			else{
 				wait = 0;step = 1;
 				Data.AttackTime = 0;
-				Data.AttackNum = 0;
 				if(Data.AttackNum > 0 ){Data.ui.SetUnderMessage(Data.AttackNum + Data.txt[63]);}
+				Data.AttackNum = 0;
 				Data.ui.SetUnderMessage(Data.txt[64]);
                 if(is_Boss != 1){
 					Data.playercontroller.TimeScale_time = 0.9f;

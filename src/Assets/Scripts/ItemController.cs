@@ -53,7 +53,7 @@ public class ItemController : MonoBehaviour
 		if(type == 0 || type == 2){
 			int level = 0;
 			i_gage.enabled = true;
-			if(item_no <= 189)
+			if(item_no < 189)
 			{
 				byte ii = 0;
 				for(; level < 5; level ++)
@@ -304,7 +304,7 @@ public class ItemController : MonoBehaviour
 	{
 		byte BALL = Data.sd.item[item_no];
 		byte targetExp = 0;
-		for(int i = 0; i < 4; i ++)
+		for(int i = 0; i < 5; i ++)
 		{
 			targetExp += Data.EQ_EXP[i];
 			if(BALL < targetExp){
@@ -326,6 +326,6 @@ public class ItemController : MonoBehaviour
 			}
 			expSum += Data.EQ_EXP[i];
 		}
-		return 0.0f;
+		return 1.0f;
 	}
 }

@@ -73,7 +73,7 @@ public static class Sound {
 			ch = seNext;
 			seNext = (seNext + 1) % SE_CH;
 		}
-		seSource[ch].PlayOneShot(clip, seSource[ch].volume);
+		seSource[ch].PlayOneShot(clip);
 	}
 
 	public static void SetBgmVolume(float v){ Init(); bgmVolume = Mathf.Clamp01(v); SetVolume(); }

@@ -275,6 +275,7 @@ public class UIController : MonoBehaviour
 		}
 		if(OpenEtcMenu==3){
 			sub_menu_item.gameObject.SetActive(false);
+			sub_menu_soul.gameObject.SetActive(false);
 			sub_menu_option.gameObject.SetActive(false);
 
 			OpenEtcMenu=0;
@@ -1210,7 +1211,7 @@ public class UIController : MonoBehaviour
 	void CompleteTownMove()
 	{	// 拠点メッセージ移動終了
 		if(OpenTown==0){
-			main_menu.SetActive(false);
+			town_base.SetActive(false);
 		}
 	}
 	public void SetArrowImage(int no)

@@ -485,7 +485,7 @@ public class PlayerController : MonoBehaviour
 		}
 		if (this.nComboNum >= 3 && Data.sd.item[237] > 0)
 		{
-			Data.item_HitUp += this.nComboNum / 3 + this.nComboNum * (Data.sd.item[237] * 20 / 100);
+			Data.item_HitUp += this.nComboNum / 3 + this.nComboNum * Data.sd.item[237] * 20 / 100;
 		}
 		if (this.PowUpTime > 0f && this.PowUpType == 4 && Data.sd.item[242] > 0)
 		{

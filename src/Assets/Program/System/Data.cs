@@ -1300,7 +1300,7 @@ public class Data : MonoBehaviour {
 
 			if(sd.item[itemID]<99){
 				if(itemID==i_UP_COIN){
-					playercontroller.magnet = 0.7f*(1.0f+sd.item[i_UP_COIN]*0.5f);
+					playercontroller.magnet = 0.7f*(1.0f+(sd.item[i_UP_COIN]+1)*0.5f);
 				}
 				sd.item[itemID]+=1;
 			}

@@ -1050,7 +1050,7 @@ public class EffectController : MonoBehaviour
 					reflected.x *= signX;
 					reflected.y *= signY;
 					pos_add = reflected;
-					base.transform.position += pos_add * 0.05f;
+					base.transform.position = position + pos_add * 0.05f;
 					if (movetype == EFF_MOVE.CAT_ATTACK)
 					{
 						breakNum = 0;

@@ -284,7 +284,6 @@ public class ListController : MonoBehaviour {
 				Data.sd.gold -= kingaku;
 				Data.ui.SetCoin();//ｺｲﾝ表示反映
 				Data.ui.SetMessage(Data.txt[102],-1);
-				Data.save();//購入履歴のセーブ　のつもり
 				iTween.ShakeScale(this.gameObject, iTween.Hash("x",0.5f, "y",0.5f, "time",0.25f));
 				int no = UnityEngine.Random.Range(253,426);//ヒヒイロカネない部
 				if(((no-252) == 20)||((no-252) == 40)||((no-252) == 59)||((no-252) == 60)||((no-252) == 79)||((no-252) == 80)||((no-252) == 99)||((no-252) == 100)||((no-252) == 119)||(no == 377)||(no == 379)||((no-252) == 120)){
@@ -297,6 +296,7 @@ public class ListController : MonoBehaviour {
 				}
 				t_text.text = Data.txt[103]+Data.csv_item[no].NAME+Data.txt[104];
 				item_controller.SetItem(no,1);
+				Data.save();//購入履歴のセーブ　のつもり
 			}
 		}else{//一般
 			if(Data.csv_item[No].TYPE >= 30){//カードは最大4枚
