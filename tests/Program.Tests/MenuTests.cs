@@ -30,6 +30,10 @@ public class MenuTests {
 		using(Play p = new Play()){
 			p.Field();
 			Data.sd.item[253] = 10;//十枚そろったモンスターカード
+			Data.sd.item[293] = 10;
+			p.Do("press sub_menu_base", "press sub_menu_item");
+			Assert.Contains("item 4: Snow Ribbon", p.Look);
+			Assert.DoesNotContain("item 44: Life Card", p.Look);
 			p.Do("press sub_menu_base", "press cards_button");
 			Assert.Contains("item 0: ", p.Look);
 			p.Do("press Right_button");
@@ -38,6 +42,8 @@ public class MenuTests {
 			Assert.Equal(253, Data.sd.etc_int[2]);
 			p.Do("press Right_button");
 			Assert.Contains("page 2", p.Look);
+			p.Do("item 0");//同じ場所の別のカード
+			Assert.Equal(293, Data.sd.etc_int[2]);
 			p.Do("press Left_button", "press Left_button");
 			Assert.Contains("Cards and charms", p.Look);
 			p.Do("press sub_menu_base");

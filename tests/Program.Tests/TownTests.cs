@@ -25,7 +25,11 @@ public class TownTests {
 			Assert.Contains("You already have that one.", p.Look);
 			p.Do("press shop_button", "swipe left");
 			ToEastgate(p);
-			p.Do("press shop_button", "list 0");
+			Data.sd.item[215] = 1;//割引券で5%引き
+			p.Do("press shop_button");
+			Assert.Contains("| 94999952", p.Look);
+			Data.sd.item[215] = 0;
+			p.Do("press shop_button", "press shop_button", "list 0");
 			Assert.Equal(100000000u - 13 - 13 - 99999950, Data.sd.gold);
 			p.Do("list 1");
 			Assert.Contains("You don't have enough gold.", p.Look);

@@ -337,6 +337,7 @@ public class UIController : MonoBehaviour
 				SetMessage(Data.txt[130]+page,-3);
 			}
 			int setnum=0;
+			Data.now_item=null;
 			int setnum2=40;
 			int eqnum=0;
 			if(page==0){
@@ -953,7 +954,7 @@ public class UIController : MonoBehaviour
 				}
 				for( ; setnum<48; setnum++){
 					item_list[setnum].gameObject.SetActive(true);
-					item_list[setnum].SetItem(189+setnum);
+					item_list[setnum].SetItem(189+setnum-4);
 				}
 				SetMessage(Data.txt[142],-3);
 			}

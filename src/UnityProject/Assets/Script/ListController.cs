@@ -570,7 +570,7 @@ public class ListController : MonoBehaviour {
 				if(r > 10){
 					r = 10;
 				}
-				num = (uint)(num*(100-r*5))/(uint)100;//一個だけ丸め問題ある。常に上げよ
+				num = (uint)(num*(100-r*5)/100);//一個だけ丸め問題ある。常に上げよ
 			}
 		}else{//一般
 			//価格表を元に価格決定
