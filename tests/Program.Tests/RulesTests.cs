@@ -158,6 +158,16 @@ public class RulesTests {
 			pc.PowUpType = 2;
 			pc.damage(5);
 			Assert.Equal(44, Data.sd.hp);
+			//敵の攻撃の子は撃った敵のダメージ（最初の敵が倒れたあとも）
+			Data.Enemy[0].RandamBreak(500);
+			p.Do("wait 0.1");
+			pc.muteki_time = 0;
+			pc.PowUpTime = 0;
+			Data.Enemy[1].DamageNum = 4;
+			Data.PlayEffectDot(EFF_MOVE.POINT2, 1, Vector3.zero, 0, 1);
+			Data.Eff.First(e => e.gameObject.activeSelf && e.movetype == EFF_MOVE.POINT2).transform.position = pc.pos;
+			p.Do("wait 1.5");
+			Assert.Equal(40, Data.sd.hp);
 			pc.muteki_time = 0;
 			pc.damage(99);//倒れると撤退
 			Assert.Equal(0, Data.sd.hp);

@@ -73,6 +73,7 @@ public class EffectController : MonoBehaviour
 	public void SetChild(EffectController oya)
 	{
 		movetype = EFF_MOVE.NONE;
+		useID = oya.useID;
 		Color white = Color.white;
 		base.transform.position = oya.gameObject.transform.position;
 		base.transform.localScale = oya.gameObject.transform.localScale;
