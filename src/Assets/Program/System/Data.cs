@@ -277,7 +277,7 @@ public class Data : MonoBehaviour {
 		Enemy = new BlockRoot[8];
 
 		EQ_EXP = new byte[]{2,28,60,60,60,40};
-		EQ_EXP2 = new byte[]{30,90,150,i_HP_SKIL,i_INF_SHOP2};
+		EQ_EXP2 = new byte[]{30,90,150,210,250};
 		e0 = new byte[4]{0,0,0,0};
 
 
@@ -781,15 +781,15 @@ public class Data : MonoBehaviour {
 			sd.TownShop = new byte[64,6];
 			sd.TownTalk = new byte[64,6];
 			sd.etc = new byte[32];
-			sd.etc_int = new int[CHIP_SIZE];
+			sd.etc_int = new int[16];
 			sd.etc[4]=1;//メッセージスピード
             
 			sd.equip[0]=21;
 			sd.equip[1]=105;
 			sd.equip[2]=147;
-			sd.item[0x15]=2;
-			sd.item[0x69]=2;
-			sd.item[0x93]=2;
+			sd.item[21]=2;
+			sd.item[105]=2;
+			sd.item[147]=2;
 
 			sd.maxhp = sd.hp = 50;
 			sd.maxmp = sd.mp = 50;
@@ -826,9 +826,9 @@ public class Data : MonoBehaviour {
 			sd.mapy_cp = -1;//ポータルメモ
 			SetFlag(sd.mapx+(sd.mapy*64));
 			SetFlag(sd.mapx+(sd.mapy*64)+MAP_SIZE);
-			SetFlag(i_HIT_DOT);
+			SetFlag(238);
 			SetFlag(4334);//ウェストリバーの猫
-			SetFlag(i_HIT_CAT);
+			SetFlag(239);
 			SetFlag(4335);//ウェストリバーの猫
 			SetFlag(303);//ウィレット東口の猫
 			SetFlag(4399);//判定が青しました
@@ -879,9 +879,9 @@ public class Data : MonoBehaviour {
 			sd.mapy_cp = -1;//ポータルメモ
 			SetFlag(sd.mapx+(sd.mapy*64));
 			SetFlag(sd.mapx+(sd.mapy*64)+MAP_SIZE);
-			SetFlag(i_HIT_DOT);
+			SetFlag(238);
 			SetFlag(4334);//猫
-			SetFlag(i_HIT_CAT);
+			SetFlag(239);
 			SetFlag(4335);//猫
 			SetFlag(303);//ウィレット東口の猫
 			SetFlag(4399);//判定が青しました
@@ -1018,13 +1018,13 @@ public class Data : MonoBehaviour {
 			yield return new WaitForSeconds (delay);
 
 		if(Enemy[userID].MVNO == 0){
-			Enemy[userID].mySpriteRenderer.material.color = new Color(PLAYER_SPEED, 50, 50, 1);
+			Enemy[userID].mySpriteRenderer.material.color = new Color(100, 50, 50, 1);
 		}
 		if(Enemy[userID].MVNO == 1){
-			Enemy[userID].mySpriteRenderer.material.color = new Color(PLAYER_SPEED, PLAYER_SPEED, 0, 1);
+			Enemy[userID].mySpriteRenderer.material.color = new Color(100, 100, 0, 1);
 		}
 		if(Enemy[userID].MVNO == 2){
-			Enemy[userID].mySpriteRenderer.material.color = new Color(PLAYER_SPEED, 0, PLAYER_SPEED, 1);
+			Enemy[userID].mySpriteRenderer.material.color = new Color(100, 0, 100, 1);
 		}
 
 		PlayEffectDot (EFF_MOVE.ENEMY_AURA, userID, pos, rotf, sclf);
@@ -1036,7 +1036,7 @@ public class Data : MonoBehaviour {
 
 		if(Enemy[userID].state == 3)yield break;
 
-		Enemy[userID].mySpriteRenderer.material.color = new Color(PLAYER_SPEED, 0, 0, 1);
+		Enemy[userID].mySpriteRenderer.material.color = new Color(100, 0, 0, 1);
 		//
 		pos = Enemy[userID].transform.position;
 		pos.z = 0;
