@@ -129,8 +129,7 @@ public class BlockController : MonoBehaviour {
 							}
 							if(Data.playercontroller.isAttack && block_root.BleakNumMax + Data.item_HitUp <= Data.playercontroller.BleakNum)
 							{
-								int _get = 100;
-								Data.AddSp(_get);
+								Data.AddSp(100);
 								Data.playercontroller.isAttack = false;
 							}
 						}
@@ -161,22 +160,19 @@ public class BlockController : MonoBehaviour {
 						if(colorType == 2)//マナ回収
 						{
 							Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos,423);
-							int _add = 1 + Data.sd.item[195];
-							Data.AddMp(_add);
+							Data.AddMp(1 + Data.sd.item[195]);
 							Sound.PlaySe("heal",-1);
 						}
 						else if(colorType == 3)//HP回収
 						{
 							Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos,424);
-							int _add = 1 + Data.sd.item[194];
-							Data.AddHp(_add);
+							Data.AddHp(1 + Data.sd.item[194]);
 							Sound.PlaySe("heal",-1);
 						}
 						else if (colorType == 4)	//最大のレアオーブ回収
 						{
 							Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos, 999);
-							int _add = 200 + Data.sd.item[196] * 20;
-							Data.AddSp(_add);
+							Data.AddSp(200 + Data.sd.item[196] * 20);
 							Sound.PlaySe("heal",-1);
 						}
 						else							//ゴールド回収
@@ -342,7 +338,7 @@ public class BlockController : MonoBehaviour {
 				}
 				if(Data.hit_se_interval <= 0.0f)
 				{
-					((UnityEngine.Renderer)block_root.mySpriteRenderer).material.color = new Color(5.0f ,5.0f, 10.0f,1);
+					block_root.mySpriteRenderer.material.color = new Color(5.0f ,5.0f, 10.0f,1);
 					Data.hit_se_interval = 0.15f;
 					Sound.PlaySe("hit_normal",-1);
 					Data.QuakeCamera(0.15f);

@@ -332,8 +332,7 @@ public class EventRoot : MonoBehaviour {
 						getitem = Data.en[Data.nEnemyLast].BMP;
 					}
 
-					int j=3;
-					if (getitem >= 253 && Data.sd.item[getitem]%10 >= j)
+					if (getitem >= 253 && Data.sd.item[getitem]%10 >= 3)
 					{
 						step = 6;step2 = 0;
 						wait = 0;
@@ -524,8 +523,8 @@ public class EventRoot : MonoBehaviour {
 						Data.Enemy[i].DaedBlock();
 						iTween.ColorTo(Data.Enemy[i].gameObject,Color.clear, 1);
 						iTween.ColorTo(Data.Enemy[i].myShadow,Color.clear, 1);
-						UnityEngine.MonoBehaviour.Destroy(Data.Enemy[i].gameObject,1);
-						UnityEngine.MonoBehaviour.Destroy(Data.Enemy[i].myShadow,1);
+						Destroy(Data.Enemy[i].gameObject,1);
+						Destroy(Data.Enemy[i].myShadow,1);
 					}
 				}
 				if(battle_num_max == 99){
@@ -716,7 +715,7 @@ public class EventRoot : MonoBehaviour {
 			//==================================================
 			// ●ストアへ移動
 			case 57:
-				Application.OpenURL(string.Format("https://play.google.com/store/apps/details?id=com.example.game"));
+				Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.game");
 				if (Data.is_state == STATE.EVENT_1) {
 					step = 0;wait = 0;step2 = 100;
 					NextEvent();
@@ -948,7 +947,7 @@ public class EventRoot : MonoBehaviour {
 				getNo = Data.mapdata.layer2_old.Get(Data.PosX,Data.PosY);
 				getNo += 2;
 				if(getNo - 448 >= 24){
-					getNo = (short)(448 + ((getNo - 448)%24) + 1);
+					getNo = 448 + ((getNo - 448)%24) + 1;
 					world_lv ++;
 				}
 			}
@@ -1118,7 +1117,7 @@ public class EventRoot : MonoBehaviour {
 			step = 10;
 			battle_num ++;	// バトル回数加算
 			Data.is_state = STATE.BATTLE_START;
-			int num = (int)(1 + Data.mapdata.layer.Get(Data.PosX,Data.PosY)%32)/2;
+			int num = (1 + Data.mapdata.layer.Get(Data.PosX,Data.PosY)%32)/2;
 			int num3 = Data.mapdata.layer2.Get(Data.PosX,Data.PosY);
 			num3--;
 			if(battle_num_max == 99){
@@ -1631,7 +1630,7 @@ public class EventRoot : MonoBehaviour {
 			}
 			// ●完全回復済み
 			if(Data.sd.maxhp <= Data.sd.hp && Data.sd.maxmp <= Data.sd.mp && Data.sd.etc[0] != 0){
-				if ((int)Data.is_state == 0) {
+				if (Data.is_state == STATE.FIELD) {
 					//無限ダンジョンへの入り口を探す
 					int myEvent = GetTownEvent(0);
 					if (myEvent != -1) {

@@ -68,8 +68,8 @@ public class PlayerController : MonoBehaviour
 		WeaponRoot = this.gameObject.transform.FindChild ("weapon").GetComponent<SpriteRenderer> ();
 		this.myShadow = (GameObject)Instantiate (Data.ShadowPrefab);
 		myShadow.GetComponent<SpriteRenderer> ().sprite = BodyRoot.sprite;
-		((Renderer)base.GetComponent<TrailRenderer>()).sortingLayerName = "Stage";
-		((Renderer)base.GetComponent<TrailRenderer>()).sortingOrder = 2;
+		base.GetComponent<TrailRenderer>().sortingLayerName = "Stage";
+		base.GetComponent<TrailRenderer>().sortingOrder = 2;
 		Equip (-1);
 	}
 	
@@ -121,7 +121,7 @@ public class PlayerController : MonoBehaviour
 			else {
 				Time.timeScale = 1f;
 			}
-			Time.timeScale += (float)Data.eventroot.battle_num * 0.02f;
+			Time.timeScale += Data.eventroot.battle_num * 0.02f;
 			if (Time.timeScale > 3f)
 			{
 				Time.timeScale = 3f;
@@ -131,14 +131,14 @@ public class PlayerController : MonoBehaviour
 		{
 			Time.timeScale = 1f;
 		}
-		Color color = ((Renderer)this.HeadRoot).material.color;
+		Color color = this.HeadRoot.material.color;
 		color.r = Mathf.Max (1f, color.r * 0.9f);
 		color.g = Mathf.Max (1f, color.g * 0.9f);
 		color.b = Mathf.Max (1f, color.b * 0.9f);
 		color.a = Mathf.Max (1f, color.a - 1.5f * Time.deltaTime);
-		((Renderer)this.HeadRoot).material.color = color;
-		((Renderer)this.BodyRoot).material.color = color;
-		((Renderer)this.WeaponRoot).material.color = color;
+		this.HeadRoot.material.color = color;
+		this.BodyRoot.material.color = color;
+		this.WeaponRoot.material.color = color;
 		if (Data.is_state == STATE.TOWN)
 		{
 			long ticks = DateTime.Now.Ticks;
@@ -182,7 +182,7 @@ public class PlayerController : MonoBehaviour
 			{
 				if (Data.Enemy[j] != null)
 				{
-					((Renderer)Data.Enemy[j].mySpriteRenderer).material.color = new Color(10f, 10f, 10f, 0.75f);
+					Data.Enemy[j].mySpriteRenderer.material.color = new Color(10f, 10f, 10f, 0.75f);
 					Data.Enemy[j].RandamBreak(50 + Data.Enemy[j].BleakNumMax);
 				}
 			}
@@ -282,7 +282,7 @@ public class PlayerController : MonoBehaviour
 						{
 							this.time = 0.25f;
 							Data.sd.player_rot = 270f;
-							iTween.RotateTo(base.gameObject, iTween.Hash(new object[]{"z", 270, "time", 0.5f}));
+							iTween.RotateTo(base.gameObject, iTween.Hash("z", 270, "time", 0.5f));
 							if ((Data.mapdata.layer.Get(Data.PosX + 1, Data.PosY) - 1) % 32 < 18)
 							{
 								moveDir = 1;
@@ -291,14 +291,14 @@ public class PlayerController : MonoBehaviour
 							}
 							else
 							{
-								iTween.ShakePosition(base.gameObject, iTween.Hash(new object[]{"x", 3, "time", 0.4f}));
+								iTween.ShakePosition(base.gameObject, iTween.Hash("x", 3, "time", 0.4f));
 							}
 						}
 						if (dx < 0)
 						{
 							this.time = 0.25f;
 							Data.sd.player_rot = 90f;
-							iTween.RotateTo(base.gameObject, iTween.Hash(new object[]{"z", 90, "time", 0.5f}));
+							iTween.RotateTo(base.gameObject, iTween.Hash("z", 90, "time", 0.5f));
 							if ((Data.mapdata.layer.Get(Data.PosX - 1, Data.PosY) - 1) % 32 < 18)
 							{
 								moveDir = 2;
@@ -307,7 +307,7 @@ public class PlayerController : MonoBehaviour
 							}
 							else
 							{
-								iTween.ShakePosition(base.gameObject, iTween.Hash(new object[]{"x", 3, "time", 0.4f}));
+								iTween.ShakePosition(base.gameObject, iTween.Hash("x", 3, "time", 0.4f));
 							}
 						}
 					}
@@ -317,7 +317,7 @@ public class PlayerController : MonoBehaviour
 						{
 							this.time = 0.25f;
 							Data.sd.player_rot = 0f;
-							iTween.RotateTo(base.gameObject, iTween.Hash(new object[]{"z", 0, "time", 0.5f}));
+							iTween.RotateTo(base.gameObject, iTween.Hash("z", 0, "time", 0.5f));
 							if ((Data.mapdata.layer.Get(Data.PosX, Data.PosY - 1) - 1) % 32 < 18)
 							{
 								moveDir = 3;
@@ -326,14 +326,14 @@ public class PlayerController : MonoBehaviour
 							}
 							else
 							{
-								iTween.ShakePosition(base.gameObject, iTween.Hash(new object[]{"y", 3, "time", 0.4f}));
+								iTween.ShakePosition(base.gameObject, iTween.Hash("y", 3, "time", 0.4f));
 							}
 						}
 						if (dy < 0)
 						{
 							this.time = 0.25f;
 							Data.sd.player_rot = 180f;
-							iTween.RotateTo(base.gameObject, iTween.Hash(new object[]{"z", 180, "time", 0.5f}));
+							iTween.RotateTo(base.gameObject, iTween.Hash("z", 180, "time", 0.5f));
 							if ((Data.mapdata.layer.Get(Data.PosX, Data.PosY + 1) - 1) % 32 < 18)
 							{
 								moveDir = 4;
@@ -342,7 +342,7 @@ public class PlayerController : MonoBehaviour
 							}
 							else
 							{
-								iTween.ShakePosition(base.gameObject, iTween.Hash(new object[]{"y", 3, "time", 0.4f}));
+								iTween.ShakePosition(base.gameObject, iTween.Hash("y", 3, "time", 0.4f));
 							}
 						}
 					}
@@ -361,17 +361,17 @@ public class PlayerController : MonoBehaviour
 						}
 						if (Data.GetFlag(nextX + nextY * 64) == 0 || Data.GetFlag(4096 + nextX + nextY * 64) == 0)
 						{
-							if (!Data.eventroot.CheckEvent_WalkOk(nextX, nextY) && (float)Data.sd.hp < (float)Data.sd.maxhp * 0.15f)
+							if (!Data.eventroot.CheckEvent_WalkOk(nextX, nextY) && Data.sd.hp < Data.sd.maxhp * 0.15f)
 							{
 								moveDir = 0;
 								Data.ui.SetMessage(Data.txt[122], -1);
 								if (nextX == Data.PosX)
 								{
-									iTween.ShakePosition(base.gameObject, iTween.Hash(new object[]{"y", 3, "time", 0.4f}));
+									iTween.ShakePosition(base.gameObject, iTween.Hash("y", 3, "time", 0.4f));
 								}
 								if (nextY == Data.PosY)
 								{
-									iTween.ShakePosition(base.gameObject, iTween.Hash(new object[]{"x", 3, "time", 0.4f}));
+									iTween.ShakePosition(base.gameObject, iTween.Hash("x", 3, "time", 0.4f));
 								}
 								if (Data.sd.move_num >= 30 && Data.is_bonus != 1 && Data.Interstitial != -1 && (DateTime.Now.Ticks - Data.sd.inn_time) / 10000000L > 1800L)
 								{
@@ -401,11 +401,11 @@ public class PlayerController : MonoBehaviour
 									Data.PosY = Data.PosY_old;
 									if (nextX == Data.PosX)
 									{
-										iTween.ShakePosition(base.gameObject, iTween.Hash(new object[]{"y", 3, "time", 0.4f}));
+										iTween.ShakePosition(base.gameObject, iTween.Hash("y", 3, "time", 0.4f));
 									}
 									if (nextY == Data.PosY)
 									{
-										iTween.ShakePosition(base.gameObject, iTween.Hash(new object[]{"x", 3, "time", 0.4f}));
+										iTween.ShakePosition(base.gameObject, iTween.Hash("x", 3, "time", 0.4f));
 									}
 									moveDir = 0;
 								}
@@ -426,7 +426,7 @@ public class PlayerController : MonoBehaviour
 						{
 							Data.PosX = nextX;
 							Data.PosY = nextY;
-							iTween.MoveTo(base.gameObject, iTween.Hash(new object[]{"x", nextX * 16f, "y", nextY * -16f, "time", 0.25f, "easetype", iTween.EaseType.easeInOutQuad}));
+							iTween.MoveTo(base.gameObject, iTween.Hash("x", nextX * 16f, "y", nextY * -16f, "time", 0.25f, "easetype", iTween.EaseType.easeInOutQuad));
 							if (Data.eventroot.is_story != 1 && Data.is_state == STATE.TOWN)
 							{
 								Data.save();
@@ -474,7 +474,7 @@ public class PlayerController : MonoBehaviour
 				Data.item_HitUp = Data.sd.item[211] * 2;
 			}
 			
-			if (Data.sd.item[209] > 0 && (float)Data.sd.maxhp * 0.3 >= (float)Data.sd.hp)
+			if (Data.sd.item[209] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp)
 			{
 				Data.item_HitUp = Data.sd.item[209] * 2;
 			}
@@ -491,8 +491,8 @@ public class PlayerController : MonoBehaviour
 		{
 			Data.item_HitUp += 1 + Data.sd.item[242] / 2;
 		}
-		Vector2 stageMin = (Vector2)Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.13f, -Camera.main.transform.position.z));
-		Vector2 stageMax = (Vector2)Camera.main.ViewportToWorldPoint(new Vector3(0.95f, 0.82f, -Camera.main.transform.position.z));
+		Vector2 stageMin = Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.13f, -Camera.main.transform.position.z));
+		Vector2 stageMax = Camera.main.ViewportToWorldPoint(new Vector3(0.95f, 0.82f, -Camera.main.transform.position.z));
 		Data.STAGE_UP = stageMax.y;
 		Data.STAGE_DOWN = stageMin.y;
 		Data.STAGE_RIGHT = stageMax.x;
@@ -524,9 +524,9 @@ public class PlayerController : MonoBehaviour
 			this.doComboOk = 1;
 			if (this.move_vec.sqrMagnitude > 0f && this.move_vec.sqrMagnitude > this.force_vec.sqrMagnitude)
 			{
-				Vector2 bounced = (Vector2)this.move_vec;
-				bounced.x *= (float)this.isHitX;
-				bounced.y *= (float)this.isHitY;
+				Vector2 bounced = this.move_vec;
+				bounced.x *= this.isHitX;
+				bounced.y *= this.isHitY;
 				this.move_vec = bounced * this.bound_drag;
 				Data.PlayEffectDot(EFF_MOVE.HIT_WALL, 0, this.pos, 0f, 0.3f);
 				Sound.PlaySe("bound", -1);
@@ -564,11 +564,11 @@ public class PlayerController : MonoBehaviour
 		}
 		if (this.PowUpTime > 0f && this.PowUpType == 4 && Data.sd.item[244] > 0)
 		{
-			Data.hitsize = this.hit_size + (float)Data.sd.item[244] * 0.01f;
+			Data.hitsize = this.hit_size + Data.sd.item[244] * 0.01f;
 		}
 		if (this.isAttack && Data.sd.item[246] > 0)
 		{
-			Data.hitsize = this.hit_size + (float)Data.sd.item[246] * 0.01f;
+			Data.hitsize = this.hit_size + Data.sd.item[246] * 0.01f;
 		}
 		if (this.skill_time > 0f)
 		{
@@ -611,7 +611,7 @@ public class PlayerController : MonoBehaviour
 			}
 			else
 			{
-				this.len = (Data.PlayerTarget = this.pos);
+				this.len = Data.PlayerTarget = this.pos;
 				targetAngle = this.transform.localRotation.z;
 			}
 			if (this.teme_time > 0f)
@@ -659,12 +659,12 @@ public class PlayerController : MonoBehaviour
 			}
 			if (sqrMagnitude <= 40f && isClickArea == 3 && this.skill_time <= 0f)
 			{
-				byte skillId = Data.csv_item [(int)Data.sd.equip [0]].ETC;
+				byte skillId = Data.csv_item[Data.sd.equip[0]].ETC;
 				int skillCost = 5;
 				if (skillId != 0)
 				{
 					int skillLv = Data.SkillLv (Data.sd.equip [0]) - 1;
-					skillCost = Data.SkillCost (Data.csv_item [(int)Data.sd.equip [0]].ETC);
+					skillCost = Data.SkillCost (Data.csv_item[Data.sd.equip[0]].ETC);
 					if (Data.sd.item [212] > 0 && Data.sd.maxhp == Data.sd.hp)
 					{
 						skillCost -= Data.sd.item [212];
@@ -677,7 +677,7 @@ public class PlayerController : MonoBehaviour
 					{
 						if (skillCost <= Data.sd.mp)
 						{
-							((Renderer)WeaponRoot).gameObject.transform.localPosition = new Vector3 (0.5f, 0.5f, 0.2f);
+							WeaponRoot.gameObject.transform.localPosition = new Vector3 (0.5f, 0.5f, 0.2f);
 							Data.AddSp (skillCost * 30);
 							Data.AddMp (-skillCost);
 							float spin = 360f;
@@ -698,18 +698,18 @@ public class PlayerController : MonoBehaviour
 								this.force_vec = (this.len - this.pos).normalized * 3f;
 								this.skill_time = 1f;
 								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.SWORD_ATTACK, 100, this.pos, targetAngle, 1f, 2 + skillLv, skillLv * 5, 0.07f));
-								iTween.RotateAdd (base.gameObject, iTween.Hash (new object[] { "z", spin, "time", 1f, "isLocal", false }));
+								iTween.RotateAdd (base.gameObject, iTween.Hash ("z", spin, "time", 1f, "isLocal", false));
 								break;
 							case 12:
 								this.skill_time = 0.6f;
 								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.SWORD_THROW, 100, this.pos, targetAngle, 1f, 1 + skillLv, 0f, 0f));
-								((Renderer)WeaponRoot).gameObject.transform.localScale = Vector3.zero;
-								iTween.ScaleTo (((Renderer)WeaponRoot).gameObject, iTween.Hash (new object[] { "x", 8, "y", 8, "z", 1, "time", 0.1f, "delay", 0.5f, "isLocal", false }));
+								WeaponRoot.gameObject.transform.localScale = Vector3.zero;
+								iTween.ScaleTo (WeaponRoot.gameObject, iTween.Hash ("x", 8, "y", 8, "z", 1, "time", 0.1f, "delay", 0.5f, "isLocal", false));
 								break;
 							case 15:
 								this.skill_time = 1f;
-								iTween.RotateAdd (base.gameObject, iTween.Hash (new object[] { "z", spin, "time", 1f, "isLocal", false }));
-								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.HEAVY_ATTACK, 100, this.pos, targetAngle, 2f - (float)skillLv * 0.5f, 2 + skillLv, 0f, 0.1f));
+								iTween.RotateAdd (base.gameObject, iTween.Hash ("z", spin, "time", 1f, "isLocal", false));
+								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.HEAVY_ATTACK, 100, this.pos, targetAngle, 2f - skillLv * 0.5f, 2 + skillLv, 0f, 0.1f));
 								break;
 							case 16:
 								Data.sol.intensity = 1f;
@@ -718,7 +718,7 @@ public class PlayerController : MonoBehaviour
 								{
 									if (Data.Enemy[l] != null)
 									{
-										((Renderer)Data.Enemy[l].mySpriteRenderer).material.color = new Color(10f, 10f, 10f, 0.75f);
+										Data.Enemy[l].mySpriteRenderer.material.color = new Color(10f, 10f, 10f, 0.75f);
 										Data.Enemy[l].RandamBreak(2 + skillLv + Data.Enemy[l].BleakNumMax);
 									}
 								}
@@ -726,8 +726,8 @@ public class PlayerController : MonoBehaviour
 							case 17:
 								this.skill_time = 0.4f;
 								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.SPEAR_ATTACK, 100, this.pos, targetAngle, 1f, 2 + skillLv, 20 + skillLv * 5, 0.1f));
-								iTween.MoveAdd (((Renderer)WeaponRoot).gameObject, iTween.Hash (new object[] { "y", 0.3f, "x", -0.3f, "time", 0.14f }));
-								iTween.MoveAdd (((Renderer)WeaponRoot).gameObject, iTween.Hash (new object[] { "y", -0.3f, "x", 0.3f, "time", 0.14f, "delay", 0.15f }));
+								iTween.MoveAdd (WeaponRoot.gameObject, iTween.Hash ("y", 0.3f, "x", -0.3f, "time", 0.14f));
+								iTween.MoveAdd (WeaponRoot.gameObject, iTween.Hash ("y", -0.3f, "x", 0.3f, "time", 0.14f, "delay", 0.15f));
 								break;
 							case 18:
 								this.skill_time = 0.8f;
@@ -737,28 +737,28 @@ public class PlayerController : MonoBehaviour
 							case 30:
 								this.skill_time = 5f;
 								Data.effectroot.PlayEff_Bounsu (this.pos, 422);
-								this.PowUpTime = (float)(5 + skillLv);
+								this.PowUpTime = 5 + skillLv;
 								this.PowUpType = 1;
 								Data.effectroot.PlayEff_Attack (base.gameObject, 4.5f);
 								break;
 							case 31:
 								this.skill_time = 5f;
 								Data.effectroot.PlayEff_Bounsu (this.pos, 420);
-								this.PowUpTime = (float)(5 + skillLv);
+								this.PowUpTime = 5 + skillLv;
 								this.PowUpType = 2;
 								Data.effectroot.PlayEff_Attack (base.gameObject, 4.5f);
 								break;
 							case 32:
 								this.skill_time = 5f;
 								Data.effectroot.PlayEff_Bounsu (this.pos, 421);
-								this.PowUpTime = (float)(5 + skillLv);
+								this.PowUpTime = 5 + skillLv;
 								this.PowUpType = 3;
 								Data.effectroot.PlayEff_Attack (base.gameObject, 4.5f);
 								break;
 							case 40:
 								this.skill_time = 0.8f;
-								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.PLAYER_MAG00, 100, this.pos, targetAngle, 1f + (float)skillLv * 0.3f, 1, 0f, 0f));
-								iTween.ShakeScale (((Renderer)WeaponRoot).gameObject, iTween.Hash (new object[] { "y", 1f, "x", 1f, "time", 0.6f }));
+								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.PLAYER_MAG00, 100, this.pos, targetAngle, 1f + skillLv * 0.3f, 1, 0f, 0f));
+								iTween.ShakeScale (WeaponRoot.gameObject, iTween.Hash ("y", 1f, "x", 1f, "time", 0.6f));
 								break;
 							case 41:
 								this.skill_time = 0.8f;
@@ -771,33 +771,26 @@ public class PlayerController : MonoBehaviour
 								break;
 							case 43:
 								this.skill_time = 1.5f;
-								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.PLAYER_MAG03, 100, this.pos, targetAngle, 1f + (float)skillLv * 0.5f, 10 + skillLv * 2, 0f, 0.1f));
+								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.PLAYER_MAG03, 100, this.pos, targetAngle, 1f + skillLv * 0.5f, 10 + skillLv * 2, 0f, 0.1f));
 								break;
 							case 44:
 								this.skill_time = 0.8f;
-								base.StartCoroutine (Data.EffectSetPlayer (global::EFF_MOVE.PLAYER_MAG04, 100, this.pos, targetAngle, 1f + (float)skillLv * 0.1f, 1 + skillLv, 0f, 0.2f));
+								base.StartCoroutine (Data.EffectSetPlayer (EFF_MOVE.PLAYER_MAG04, 100, this.pos, targetAngle, 1f + skillLv * 0.1f, 1 + skillLv, 0f, 0.2f));
 								break;
 							}
 							if (skillId >= 40)
 							{
-								iTween.MoveTo (((Renderer)WeaponRoot).gameObject, iTween.Hash (new object[] { "x", 0.5f, "y", 1.5f, "time", 0.3f, "isLocal", true }));
-								iTween.MoveTo (((Renderer)WeaponRoot).gameObject, iTween.Hash (new object[] { "x", 0.5f, "y", 0.5f, "time", 0.3f, "delay", 0.4f, "isLocal", true }));
-								iTween.RotateAdd (((Renderer)WeaponRoot).gameObject, iTween.Hash (new object[] { "z", spin * 2f, "time", 0.8f }));
+								iTween.MoveTo (WeaponRoot.gameObject, iTween.Hash ("x", 0.5f, "y", 1.5f, "time", 0.3f, "isLocal", true));
+								iTween.MoveTo (WeaponRoot.gameObject, iTween.Hash ("x", 0.5f, "y", 0.5f, "time", 0.3f, "delay", 0.4f, "isLocal", true));
+								iTween.RotateAdd (WeaponRoot.gameObject, iTween.Hash ("z", spin * 2f, "time", 0.8f));
 							} else if (skillId >= 30)
 							{
-								iTween.ShakeScale (((Renderer)HeadRoot).gameObject, iTween.Hash (new object[] { "x", 10f, "y", 10f, "time", 0.5f, "isLocal", true }));
-								iTween.ShakeScale (((Renderer)BodyRoot).gameObject, iTween.Hash (new object[] { "x", 10f, "y", 10f, "time", 0.5f, "isLocal", true }));
+								iTween.ShakeScale (HeadRoot.gameObject, iTween.Hash ("x", 10f, "y", 10f, "time", 0.5f, "isLocal", true));
+								iTween.ShakeScale (BodyRoot.gameObject, iTween.Hash ("x", 10f, "y", 10f, "time", 0.5f, "isLocal", true));
 							}
 							this.doComboOk = 1;
 							Data.Bonus_UseSkill++;
-							Data.ui.SetUnderMessage(string.Concat(new object[]
-							{
-								"【",
-								Data.SkillName((int)skillId),
-								"(MP",
-								skillCost,
-								Data.txt[123]
-							}));
+							Data.ui.SetUnderMessage("【" + Data.SkillName(skillId) + "(MP" + skillCost + Data.txt[123]);
 							Sound.PlaySe("powup", -1);
 							base.transform.eulerAngles = new Vector3(0f, 0f, targetAngle + 90f);
 							if (Data.sd.etc_int[2] != 0 && this.skill_time2 <= 0f)
@@ -814,14 +807,7 @@ public class PlayerController : MonoBehaviour
 						}
 						else
 						{
-							Data.ui.SetUnderMessage(string.Concat(new object[]
-							{
-								"【",
-								Data.SkillName((int)skillId),
-								"(MP",
-								skillCost,
-								Data.txt[124]
-							}));
+							Data.ui.SetUnderMessage("【" + Data.SkillName(skillId) + "(MP" + skillCost + Data.txt[124]);
 						}
 					}
 				}
@@ -879,9 +865,9 @@ public class PlayerController : MonoBehaviour
 			float moveAngle = Mathf.Atan2(this.move_vec.y, this.move_vec.x) * 57.29578f - 90f;
 			float moveZ = Mathf.LerpAngle(base.transform.eulerAngles.z, moveAngle, 10f * Time.deltaTime);
 			this.transform.eulerAngles = new Vector3(20f, 0f, moveZ);
-			((Component)this.WeaponRoot).transform.localPosition = new Vector3(((Component)this.WeaponRoot).transform.localPosition.x, ((Component)this.WeaponRoot).transform.localPosition.y, Mathf.PingPong(Time.time * 3f, 0.25f) + 0.2f);
-			((Component)this.HeadRoot).transform.localPosition = new Vector3(((Component)this.HeadRoot).transform.localPosition.x, ((Component)this.HeadRoot).transform.localPosition.y, Mathf.PingPong(Time.time * 3f, 0.5f) - 0.2f);
-			((Component)this.BodyRoot).transform.localPosition = new Vector3(((Component)this.BodyRoot).transform.localPosition.x, ((Component)this.BodyRoot).transform.localPosition.y, Mathf.PingPong(Time.time * 3f, 0.5f));
+			this.WeaponRoot.transform.localPosition = new Vector3(this.WeaponRoot.transform.localPosition.x, this.WeaponRoot.transform.localPosition.y, Mathf.PingPong(Time.time * 3f, 0.25f) + 0.2f);
+			this.HeadRoot.transform.localPosition = new Vector3(this.HeadRoot.transform.localPosition.x, this.HeadRoot.transform.localPosition.y, Mathf.PingPong(Time.time * 3f, 0.5f) - 0.2f);
+			this.BodyRoot.transform.localPosition = new Vector3(this.BodyRoot.transform.localPosition.x, this.BodyRoot.transform.localPosition.y, Mathf.PingPong(Time.time * 3f, 0.5f));
 		}
 		this.transform.position = this.pos;
 		this.pos.z = 0f;
@@ -908,7 +894,7 @@ public class PlayerController : MonoBehaviour
 		if (this.doComboOk == 1)
 		{
 			this.doComboOk = 0;
-			this.fComboTime = 6f + (float)Data.sd.item[239] * 0.5f;
+			this.fComboTime = 6f + Data.sd.item[239] * 0.5f;
 			this.nComboNum++;
 			Data.ui.ComboText(this.nComboNum + " Hit");
 			Data.ui.ComboColor(1f);
@@ -967,7 +953,7 @@ public class PlayerController : MonoBehaviour
 				return;
 			}
 		}
-		if (Data.sd.item[210] > 0 && (float)Data.sd.maxhp * 0.3f >= (float)Data.sd.hp)
+		if (Data.sd.item[210] > 0 && Data.sd.maxhp * 0.3f >= Data.sd.hp)
 		{
 			damage -= Data.sd.item[210];
 		}
@@ -981,7 +967,7 @@ public class PlayerController : MonoBehaviour
 		muteki_time = 1.5f;
 		if (Data.sd.item[245] > 0)
 		{
-			muteki_time = (float)Data.sd.item[245] * 0.1f;
+			muteki_time = Data.sd.item[245] * 0.1f;
 		}
 		TimeScale_time = 0.7f;
 		Data.Bonus_DamageCount++;
@@ -1049,7 +1035,7 @@ public class PlayerController : MonoBehaviour
 			{
 				Data.sd.equip[0] = (byte)itemID;
 			}
-			itemNo =(int) Data.sd.equip[0];
+			itemNo = Data.sd.equip[0];
 			WeaponRoot.sprite = Data.item_sprites[itemNo];
 			this.move_drag = 1f;
 			if (Data.csv_item[itemNo].TYPE == 0)
@@ -1096,11 +1082,11 @@ public class PlayerController : MonoBehaviour
 			itemNo = Data.sd.equip[2];
 			HeadRoot.sprite = Data.item_equip[itemNo];
 		}
-		this.Str = Data.sd.str + (int)(Data.csv_item[(int)Data.sd.equip[0]].STR * 10 + Data.csv_item[(int)Data.sd.equip[1]].STR * 10 + Data.csv_item[(int)Data.sd.equip[2]].STR * 10);
-		this.Def = Data.sd.def + (int)(Data.csv_item[(int)Data.sd.equip[0]].DEF * 5 + Data.csv_item[(int)Data.sd.equip[1]].DEF * 5 + Data.csv_item[(int)Data.sd.equip[2]].DEF * 5);
-		this.speed = (float)Data.sd.spd + (float)(Data.csv_item[Data.sd.equip[0]].SPD+ Data.csv_item[(int)Data.sd.equip[1]].SPD+ Data.csv_item[(int)Data.sd.equip[2]].SPD);
+		this.Str = Data.sd.str + (Data.csv_item[Data.sd.equip[0]].STR * 10 + Data.csv_item[Data.sd.equip[1]].STR * 10 + Data.csv_item[Data.sd.equip[2]].STR * 10);
+		this.Def = Data.sd.def + (Data.csv_item[Data.sd.equip[0]].DEF * 5 + Data.csv_item[Data.sd.equip[1]].DEF * 5 + Data.csv_item[Data.sd.equip[2]].DEF * 5);
+		this.speed = Data.sd.spd + (Data.csv_item[Data.sd.equip[0]].SPD+ Data.csv_item[Data.sd.equip[1]].SPD+ Data.csv_item[Data.sd.equip[2]].SPD);
 		this.speed *= 0.65f;
-		this.magnet = 1.2f * (1f + (float)Data.sd.item[208] * 0.3f);
+		this.magnet = 1.2f * (1f + Data.sd.item[208] * 0.3f);
 	}
 	#endregion
 }

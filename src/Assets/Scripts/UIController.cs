@@ -1410,21 +1410,21 @@ public class UIController : MonoBehaviour
 		}
 
 		if(Data.e0[0]<100){
-			item_sword.SetGage((int)Data.sd.item[Data.sd.equip[0]]);
+			item_sword.SetGage(Data.sd.item[Data.sd.equip[0]]);
 		}else if(Data.e0[0]==100){
 			item_sword.SetGage2();
 		}else if(Data.e0[0]==101){
 			item_sword.SetGage3();
 		}
 		if(Data.e0[1]<100){
-			item_armor.SetGage((int)Data.sd.item[Data.sd.equip[1]]);
+			item_armor.SetGage(Data.sd.item[Data.sd.equip[1]]);
 		}else if(Data.e0[1]==100){
 			item_armor.SetGage2();
 		}else if(Data.e0[1]==101){
 			item_armor.SetGage3();
 		}
 		if(Data.e0[2]<100){
-			item_helm.SetGage((int)Data.sd.item[Data.sd.equip[2]]);
+			item_helm.SetGage(Data.sd.item[Data.sd.equip[2]]);
 		}else if(Data.e0[2]==100){
 			item_helm.SetGage2();
 		}else if(Data.e0[2]==101){

@@ -333,7 +333,7 @@ public class Data : MonoBehaviour {
 		map = GameObject.Find("MapBase");
 		Backobj = GameObject.Find("back");
 		canvas = GameObject.Find("Canvas");//かんばす
-		ui = canvas.GetComponent<global::UIController>();//かんばす
+		ui = canvas.GetComponent<UIController>();//かんばす
 
 		//画像以下4点は全部原則Resourcesフォルダに置く
 		effectroot = GameObject.Find("Effect").GetComponent<EffectRoot>();
@@ -419,7 +419,7 @@ public class Data : MonoBehaviour {
 				continue;
 			}
 			short _n = short.Parse(csvSplitLines[0]);
-			csv_item[_n].ICON=(short)_n;
+			csv_item[_n].ICON=_n;
 			csv_item[_n].RANK=byte.Parse(csvSplitLines[1]);
 			csv_item[_n].LV=byte.Parse(csvSplitLines[2]);
 			csv_item[_n].TYPE=byte.Parse(csvSplitLines[3]);
@@ -764,7 +764,7 @@ public class Data : MonoBehaviour {
 
 	//Data.sdに格納されているデータファイルに情報をsdに格納する。
 	public static SaveData load(){
-		SaveData _loadSD = FileController.Load<SaveData>("gamedata") as SaveData;//ファイルを指定したsave名でロードする 
+		SaveData _loadSD = FileController.Load<SaveData>("gamedata");//ファイルを指定したsave名でロードする 
 		if( _loadSD != null)
 		{
 			return _loadSD;//sdに格納する
@@ -1167,21 +1167,21 @@ public class Data : MonoBehaviour {
 		string r = "－－－";
 		switch(no)
 		{
-			case 10:r = global::Data.txt[6];break;//ファイア
-			case 11:r = global::Data.txt[7];break;//ヒール
-			case 12:r = global::Data.txt[8];break;//オートリカバリ
-			case 15:r = global::Data.txt[9];break;//ドットスペシャル
-			case 16:r = global::Data.txt[10];break;//フレイム
-			case 17:r = global::Data.txt[11];break;//加速爆弾
-			case 18:r = global::Data.txt[12];break;//ポケリン
-			case 30:r = global::Data.txt[13];break;//ハート
-			case 31:r = global::Data.txt[14];break;//愛子
-			case 32:r = global::Data.txt[15];break;//なかよしニャンニャン
-			case 40:r = global::Data.txt[16];break;//大盛りアップル
-			case 41:r = global::Data.txt[17];break;//進行度ブレッド
-			case 42:r = global::Data.txt[18];break;//なかよし運動
-			case 43:r = global::Data.txt[19];break;//アゲ転
-			case 44:r = global::Data.txt[20];break;//認知ミサイル
+			case 10:r = txt[6];break;//ファイア
+			case 11:r = txt[7];break;//ヒール
+			case 12:r = txt[8];break;//オートリカバリ
+			case 15:r = txt[9];break;//ドットスペシャル
+			case 16:r = txt[10];break;//フレイム
+			case 17:r = txt[11];break;//加速爆弾
+			case 18:r = txt[12];break;//ポケリン
+			case 30:r = txt[13];break;//ハート
+			case 31:r = txt[14];break;//愛子
+			case 32:r = txt[15];break;//なかよしニャンニャン
+			case 40:r = txt[16];break;//大盛りアップル
+			case 41:r = txt[17];break;//進行度ブレッド
+			case 42:r = txt[18];break;//なかよし運動
+			case 43:r = txt[19];break;//アゲ転
+			case 44:r = txt[20];break;//認知ミサイル
 
 			default:break;
 		}
@@ -1199,7 +1199,7 @@ public class Data : MonoBehaviour {
 
 		if(csv_item[no].ETC == 10)lv=0;
 
-		return (int)(1+lv);
+		return 1+lv;
 	}
 
 	//スキルコスト

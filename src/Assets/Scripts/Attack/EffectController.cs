@@ -99,7 +99,7 @@ public class EffectController : MonoBehaviour
 			white = Color.white;
 			chip_S = 72;
 			chip_E = 79;
-			lifetime = (endtime = 0.4f);
+			lifetime = endtime = 0.4f;
 			alpha = 0.8f;
 			break;
 		case EFF_MOVE.NORMAL1:
@@ -118,14 +118,14 @@ public class EffectController : MonoBehaviour
 			scale_add = new Vector3(0.5f, 0.5f, 0f);
 			flag |= EffFlag.USE_ADD_SCL;
 			white = Color.white;
-			chip_S = (chip_E = 6);
+			chip_S = chip_E = 6;
 			lifetime = 3f;
 			endtime = 0.3f;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.POINT1:
 			flag |= EffFlag.USE_HIT;
-			chip_S = (chip_E = 0);
+			chip_S = chip_E = 0;
 			scale_add = new Vector3(5f, 5f, 0f);
 			flag |= EffFlag.USE_MUL_SCL;
 			lifetime = 0.5f;
@@ -179,7 +179,7 @@ public class EffectController : MonoBehaviour
 		pos_add = new Vector3(Random.Range(-10f, 10f), Random.Range(-10f, 10f), 0f);
 		flag |= EffFlag.USE_ADD_POS;
 		pos_add += Data.playercontroller.move_vec.normalized * 3f;
-		chip_S = (chip_E = 110);
+		chip_S = chip_E = 110;
 		lifetime = 1f;
 		endtime = 0.4f;
 		alpha = 1f;
@@ -237,7 +237,7 @@ public class EffectController : MonoBehaviour
 			pos_add = Quaternion.Euler(0f, 0f, rot.z) * pos_add;
 			lifetime = 2.5f;
 			endtime = 0.2f;
-			chip_S = (chip_E = 0);
+			chip_S = chip_E = 0;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.NORMAL3:
@@ -278,7 +278,7 @@ public class EffectController : MonoBehaviour
 			pos_add = Quaternion.Euler(0f, 0f, rot.z + Random.Range(-45f, 45f)) * pos_add;
 			lifetime = 5f;
 			endtime = 0.5f;
-			chip_S = (chip_E = 5);
+			chip_S = chip_E = 5;
 			alpha = 1f;
 			if (move == EFF_MOVE.BRAKE2)
 			{
@@ -298,7 +298,7 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 2f;
 			endtime = 0.5f;
-			chip_S = (chip_E = 8);
+			chip_S = chip_E = 8;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.ACCEL3:
@@ -312,7 +312,7 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 2f;
 			endtime = 0.5f;
-			chip_S = (chip_E = 7);
+			chip_S = chip_E = 7;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.LASER1:
@@ -326,7 +326,7 @@ public class EffectController : MonoBehaviour
 			lifetime = 2f;
 			endtime = 0.4f;
 			starttime = 0.4f;
-			chip_S = (chip_E = 4);
+			chip_S = chip_E = 4;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.LASER2:
@@ -343,7 +343,7 @@ public class EffectController : MonoBehaviour
 			lifetime = 3f;
 			endtime = 0.4f;
 			starttime = 2f;
-			chip_S = (chip_E = 4);
+			chip_S = chip_E = 4;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.LASER3:
@@ -356,7 +356,7 @@ public class EffectController : MonoBehaviour
 			lifetime = 1.5f;
 			endtime = 0.4f;
 			starttime = 0.2f;
-			chip_S = (chip_E = 3);
+			chip_S = chip_E = 3;
 			break;
 		case EFF_MOVE.LASER4:
 			pos += Quaternion.Euler(0f, 0f, rot.z) * new Vector3(-1.5f, 0f, 0f);
@@ -368,7 +368,7 @@ public class EffectController : MonoBehaviour
 			lifetime = 1.5f;
 			endtime = 0.4f;
 			starttime = 0.2f;
-			chip_S = (chip_E = 2);
+			chip_S = chip_E = 2;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.CHASE1:
@@ -380,12 +380,12 @@ public class EffectController : MonoBehaviour
 			pos_add = Quaternion.Euler(0f, 0f, rot.z) * pos_add;
 			lifetime = 2f;
 			endtime = 0.1f;
-			chip_S = (chip_E = 11);
+			chip_S = chip_E = 11;
 			alpha = 1f;
 			time2_max = 0.1f;
 			flag |= EffFlag.USE_CHILD;
 			target_pos = Data.playercontroller.pos;
-			target_pos.z = (pos_add.z = 0f);
+			target_pos.z = pos_add.z = 0f;
 			break;
 		case EFF_MOVE.CHASE2:
 			flag |= EffFlag.USE_HIT;
@@ -396,12 +396,12 @@ public class EffectController : MonoBehaviour
 			pos_add = Quaternion.Euler(0f, 0f, rot.z) * pos_add;
 			lifetime = 3f;
 			endtime = 0.1f;
-			chip_S = (chip_E = 10);
+			chip_S = chip_E = 10;
 			alpha = 1f;
 			time2_max = 0.1f;
 			flag |= EffFlag.USE_CHILD;
 			target_pos = Data.playercontroller.pos;
-			target_pos.z = (pos_add.z = 0f);
+			target_pos.z = pos_add.z = 0f;
 			break;
 		case EFF_MOVE.BREATH1:
 		case EFF_MOVE.BREATH2:
@@ -426,7 +426,7 @@ public class EffectController : MonoBehaviour
 				scale_add *= 0.2f;
 				alpha = 0.75f;
 				lifetime = 1.5f;
-				white = new Color32(128, byte.MaxValue, 128, byte.MaxValue);
+				white = new Color32(128, 255, 128, 255);
 				chip_S = 64;
 				chip_E = 69;
 			}
@@ -435,7 +435,7 @@ public class EffectController : MonoBehaviour
 				scl *= 0.5f;
 				pos_add *= 0.7f;
 				scale_add *= 0.6f;
-				white = new Color32(206, 169, 114, byte.MaxValue);
+				white = new Color32(206, 169, 114, 255);
 				chip_S = 64;
 				chip_E = 69;
 			}
@@ -444,10 +444,10 @@ public class EffectController : MonoBehaviour
 		case EFF_MOVE.POINT2:
 		{
 			pos = new Vector3(Random.Range(Data.STAGE_LEFT + 0.5f, Data.STAGE_RIGHT - 0.5f), Random.Range(Data.STAGE_UP - 0.5f, Data.STAGE_DOWN + 0.5f), 0f);
-			chip_S = (chip_E = 20);
+			chip_S = chip_E = 20;
 			scale_add = new Vector3(-2f, 0f, 0f);
 			flag |= EffFlag.USE_MUL_SCL;
-			white = new Color32(byte.MaxValue, 0, 0, 0);
+			white = new Color32(255, 0, 0, 0);
 			lifetime = 1f;
 			endtime = 0.4f;
 			starttime = 0.2f;
@@ -463,13 +463,13 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_HIT | EffFlag.USE_ATTACTH;
 			if (move == EFF_MOVE.RING2)
 			{
-				chip_S = (chip_E = 12);
+				chip_S = chip_E = 12;
 				alpha = 0.75f;
 			}
 			else
 			{
-				white = new Color32(byte.MaxValue, 128, 128, 0);
-				chip_S = (chip_E = 23);
+				white = new Color32(255, 128, 128, 0);
+				chip_S = chip_E = 23;
 			}
 			scale_add = new Vector3(1.35f, 0f, 0f);
 			flag |= EffFlag.USE_MUL_SCL;
@@ -480,7 +480,7 @@ public class EffectController : MonoBehaviour
 			break;
 		case EFF_MOVE.RING1:
 			flag |= EffFlag.USE_HIT;
-			chip_S = (chip_E = 13);
+			chip_S = chip_E = 13;
 			scale_add = new Vector3(5f, 5f, 0f);
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 0.6f;
@@ -515,13 +515,13 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 0.4f;
 			endtime = 0.2f;
-			chip_S = (chip_E = 8);
+			chip_S = chip_E = 8;
 			alpha = 1f;
 			breakPow = 150;
 			break;
 		case EFF_MOVE.HEAVY_ATTACK:
 			flag |= EffFlag.USE_HIT;
-			chip_S = (chip_E = 1);
+			chip_S = chip_E = 1;
 			scl *= -1f;
 			rot.x = Random.Range(-90f, 90f);
 			rot.y = Random.Range(-90f, 90f);
@@ -547,7 +547,7 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 0.3f;
 			endtime = 0.2f;
-			chip_S = (chip_E = 8);
+			chip_S = chip_E = 8;
 			alpha = 1f;
 			breakPow = 100;
 			break;
@@ -564,11 +564,11 @@ public class EffectController : MonoBehaviour
 			time2_max = 0.1f;
 			flag |= EffFlag.USE_CHILD;
 			target_pos = Data.PlayerTarget;
-			target_pos.z = (pos_add.z = 0f);
+			target_pos.z = pos_add.z = 0f;
 			rot.z += 225f;
 			chip_S = -1;
 			mySpriteRenderer.material = Data.ui.material_hutuu;
-			mySpriteRenderer.sprite = Data.item_sprites[(int)Data.sd.equip[0]];
+			mySpriteRenderer.sprite = Data.item_sprites[Data.sd.equip[0]];
 			break;
 		case EFF_MOVE.HEAVY_THROW:
 			flag |= EffFlag.USE_HIT | EffFlag.USE_HITEND;
@@ -583,7 +583,7 @@ public class EffectController : MonoBehaviour
 			alpha = 1f;
 			rot.z = Random.Range(0f, 360f);
 			chip_S = -1;
-			mySpriteRenderer.sprite = Data.item_sprites[(int)Data.sd.equip[0]];
+			mySpriteRenderer.sprite = Data.item_sprites[Data.sd.equip[0]];
 			break;
 		case EFF_MOVE.SPEAR_THROW:
 			break;
@@ -605,23 +605,23 @@ public class EffectController : MonoBehaviour
 			alpha = 1f;
 			if (move == EFF_MOVE.BORNUS_POWER)
 			{
-				chip_S = (chip_E = 103);
+				chip_S = chip_E = 103;
 			}
 			if (move == EFF_MOVE.BORNUS_GARD)
 			{
-				chip_S = (chip_E = 104);
+				chip_S = chip_E = 104;
 			}
 			if (move == EFF_MOVE.BORNUS_SPEED)
 			{
-				chip_S = (chip_E = 105);
+				chip_S = chip_E = 105;
 			}
 			if (move == EFF_MOVE.BORNUS_SKILL)
 			{
-				chip_S = (chip_E = 106);
+				chip_S = chip_E = 106;
 			}
 			if (move == EFF_MOVE.BORNUS_HEART)
 			{
-				chip_S = (chip_E = 107);
+				chip_S = chip_E = 107;
 			}
 			break;
 		case EFF_MOVE.PLAYER_MAG00:
@@ -649,7 +649,7 @@ public class EffectController : MonoBehaviour
 			pos_add = Quaternion.Euler(0f, 0f, rot.z) * pos_add;
 			lifetime = 1f;
 			endtime = 0.2f;
-			chip_S = (chip_E = 0);
+			chip_S = chip_E = 0;
 			alpha = 1f;
 			breakPow = 50;
 			break;
@@ -664,7 +664,7 @@ public class EffectController : MonoBehaviour
 			lifetime = 1f;
 			endtime = 0.4f;
 			starttime = 0.4f;
-			chip_S = (chip_E = 16);
+			chip_S = chip_E = 16;
 			alpha = 1f;
 			breakPow = 80;
 			break;
@@ -695,19 +695,19 @@ public class EffectController : MonoBehaviour
 			pos_add = Quaternion.Euler(0f, 0f, rot.z) * pos_add;
 			lifetime = 2f;
 			endtime = 0.1f;
-			chip_S = (chip_E = 11);
+			chip_S = chip_E = 11;
 			alpha = 1f;
 			time2_max = 0.05f;
 			flag |= EffFlag.USE_CHILD;
 			target_pos = Data.PlayerTarget;
-			target_pos.z = (pos_add.z = 0f);
+			target_pos.z = pos_add.z = 0f;
 			break;
 		case EFF_MOVE.ENEMY_AURA:
-			chip_S = (chip_E = 24);
+			chip_S = chip_E = 24;
 			flag |= EffFlag.USE_ATTACTH;
 			scale_add = new Vector3(-2f, 0f, 0f);
 			flag |= EffFlag.USE_MUL_SCL;
-			white = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0);
+			white = new Color32(255, 255, 255, 0);
 			lifetime = 1f;
 			endtime = 0.4f;
 			starttime = 0.2f;
@@ -722,26 +722,26 @@ public class EffectController : MonoBehaviour
 			pos_add = new Vector3(Random.Range(-1.2f, -0.5f), 0f, 0f);
 			flag |= EffFlag.USE_ADD_POS;
 			pos_add = Quaternion.Euler(0f, 0f, rot.z) * pos_add;
-			white = new Color32(220, 210, 170, byte.MaxValue);
+			white = new Color32(220, 210, 170, 255);
 			chip_S = 64;
 			chip_E = 69;
-			lifetime = (endtime = Random.Range(0.8f, 1.2f));
+			lifetime = endtime = Random.Range(0.8f, 1.2f);
 			alpha = 1f;
 			break;
 		case EFF_MOVE.ATTACK:
 			lifetime = 1f;
 			endtime = 0.1f;
-			chip_S = (chip_E = 13);
+			chip_S = chip_E = 13;
 			alpha = 0.5f;
 			break;
 		case EFF_MOVE.DASH_KEMURI:
 			scale_add = new Vector3(0.5f, 0.5f, 0f);
 			flag |= EffFlag.USE_ADD_SCL;
 			scale_add *= Random.Range(1.5f, 3f);
-			white = new Color32(220, 210, 170, byte.MaxValue);
+			white = new Color32(220, 210, 170, 255);
 			chip_S = 64;
 			chip_E = 69;
-			lifetime = (endtime = 0.3f);
+			lifetime = endtime = 0.3f;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.HIT_WALL:
@@ -749,7 +749,7 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 0.25f;
 			endtime = 0.25f;
-			chip_S = (chip_E = 19);
+			chip_S = chip_E = 19;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.CHAGE:
@@ -757,7 +757,7 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 0.5f;
 			endtime = 0.5f;
-			chip_S = (chip_E = 13);
+			chip_S = chip_E = 13;
 			alpha = 1f;
 			break;
 		case EFF_MOVE.TAP:
@@ -765,7 +765,7 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 0.25f;
 			endtime = 0.25f;
-			chip_S = (chip_E = 20);
+			chip_S = chip_E = 20;
 			alpha = 1f;
 			base.transform.SetParent(Camera.main.transform, true);
 			break;
@@ -775,7 +775,7 @@ public class EffectController : MonoBehaviour
 			starttime = 0f;
 			lifetime = 0.2f;
 			endtime = 0f;
-			chip_S = (chip_E = 31);
+			chip_S = chip_E = 31;
 			alpha = 0.2f;
 			break;
 		case EFF_MOVE.GOLD_GET:
@@ -787,18 +787,18 @@ public class EffectController : MonoBehaviour
 			target_pos = Camera.main.transform.position + new Vector3(1.6f, 3.6f, 0f);
 			pos_add = target_pos - pos;
 			flag |= EffFlag.USE_ADD_POS;
-			target_pos.z = (pos_add.z = 0f);
+			target_pos.z = pos_add.z = 0f;
 			base.transform.SetParent(Camera.main.transform, true);
 			break;
 		case EFF_MOVE.GEM_GET:
 			lifetime = 1f;
 			endtime = 0.1f;
-			chip_S = (chip_E = 41);
+			chip_S = chip_E = 41;
 			alpha = 1f;
 			target_pos = Camera.main.transform.position + new Vector3(-1.6f, 3.6f, 0f);
 			pos_add = target_pos - pos;
 			flag |= EffFlag.USE_ADD_POS;
-			target_pos.z = (pos_add.z = 0f);
+			target_pos.z = pos_add.z = 0f;
 			base.transform.SetParent(Camera.main.transform, true);
 			break;
 		case EFF_MOVE.ENCOUNT:
@@ -808,7 +808,7 @@ public class EffectController : MonoBehaviour
 			lifetime = 2f;
 			endtime = 0.5f;
 			starttime = 0.5f;
-			chip_S = (chip_E = 25);
+			chip_S = chip_E = 25;
 			alpha = 0.6f;
 			pos = Camera.main.transform.position;
 			pos.z += 10f;
@@ -819,7 +819,7 @@ public class EffectController : MonoBehaviour
 			flag |= EffFlag.USE_ADD_SCL;
 			lifetime = 1.5f;
 			endtime = 1f;
-			chip_S = (chip_E = 22);
+			chip_S = chip_E = 22;
 			alpha = 1f;
 			pos = Camera.main.transform.position;
 			pos.z += 10f;
@@ -842,63 +842,63 @@ public class EffectController : MonoBehaviour
 			{
 				if (Random.Range(0, 2) == 0)
 				{
-					chip_S = (chip_E = 80);
+					chip_S = chip_E = 80;
 				}
 				else
 				{
-					chip_S = (chip_E = 81);
+					chip_S = chip_E = 81;
 				}
 			}
 			if (move == EFF_MOVE.STONE_HARD)
 			{
 				if (Random.Range(0, 2) == 0)
 				{
-					chip_S = (chip_E = 82);
+					chip_S = chip_E = 82;
 				}
 				else
 				{
-					chip_S = (chip_E = 83);
+					chip_S = chip_E = 83;
 				}
 			}
 			if (move == EFF_MOVE.WOOD)
 			{
-				chip_S = (chip_E = 84);
+				chip_S = chip_E = 84;
 			}
 			if (move == EFF_MOVE.KINOKO_FIT)
 			{
-				chip_S = (chip_E = 86);
+				chip_S = chip_E = 86;
 			}
 			if (move == EFF_MOVE.KINOKO_JUMP)
 			{
-				chip_S = (chip_E = 87);
+				chip_S = chip_E = 87;
 			}
 			if (move == EFF_MOVE.SABOTEN)
 			{
-				chip_S = (chip_E = 88);
+				chip_S = chip_E = 88;
 			}
 			if (move == EFF_MOVE.POD_2)
 			{
-				chip_S = (chip_E = 90);
+				chip_S = chip_E = 90;
 			}
 			if (move == EFF_MOVE.POD_1)
 			{
-				chip_S = (chip_E = 91);
+				chip_S = chip_E = 91;
 			}
 			if (move == EFF_MOVE.MAHOUJIN)
 			{
-				chip_S = (chip_E = 92);
+				chip_S = chip_E = 92;
 			}
 			if (move == EFF_MOVE.MAHOUJIN_DOWN)
 			{
-				chip_S = (chip_E = 93);
+				chip_S = chip_E = 93;
 			}
 			if (move == EFF_MOVE.YAJIRUSI)
 			{
-				chip_S = (chip_E = 94);
+				chip_S = chip_E = 94;
 			}
 			if (move == EFF_MOVE.YAJIRUSI_DOWN)
 			{
-				chip_S = (chip_E = 95);
+				chip_S = chip_E = 95;
 			}
 			if (move != EFF_MOVE.STONE_HARD && move != EFF_MOVE.WOOD)
 			{
@@ -1004,7 +1004,7 @@ public class EffectController : MonoBehaviour
 				if (FlagC(EffFlag.USE_ADD_POS))
 				{
 					pos_add *= 1f + pos_accele * Time.deltaTime;
-					if (pos_accele < 0f && pos_add.sqrMagnitude < 0.040000003f)
+					if (pos_accele < 0f && pos_add.sqrMagnitude < 0.2f * 0.2f)
 					{
 						pos_add = Vector3.zero;
 						flag &= ~EffFlag.USE_ACCELE;
@@ -1013,7 +1013,7 @@ public class EffectController : MonoBehaviour
 				else if (FlagC(EffFlag.USE_ADD_SCL))
 				{
 					scale_add *= 1f + pos_accele * Time.deltaTime;
-					if (pos_accele < 0f && scale_add.sqrMagnitude < 0.040000003f)
+					if (pos_accele < 0f && scale_add.sqrMagnitude < 0.2f * 0.2f)
 					{
 						scale_add = Vector3.zero;
 						flag &= ~EffFlag.USE_ACCELE;
