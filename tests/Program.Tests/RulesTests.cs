@@ -108,7 +108,7 @@ public class RulesTests {
 			Assert.True(enemy.block_num < before - 1);
 			Assert.Equal(enemy.wake_num, blocks.Count(b => b.type == Block.TYPE.WAKEPOINT && b.step != Block.STEP.DEAD));
 			before = enemy.block_num;
-			enemy.RandamBreak(4);
+			enemy.RandomBreak(4);
 			Assert.Equal(before - 4, enemy.block_num);
 			//重ねたブロックは一枚ずつはがれてから壊れる
 			BlockController layered = blocks.First(b => b.type == Block.TYPE.FLAT && b.step != Block.STEP.DEAD);
@@ -126,14 +126,14 @@ public class RulesTests {
 			BlockRoot first = IntoBattle(p);
 			int count = Data.nEnemyCount;
 			Assert.True(count >= 2);
-			first.RandamBreak(500);
+			first.RandomBreak(500);
 			p.Do("wait 0.1");
 			Assert.True(first == null);//消えた
 			Assert.Equal(count - 1, Data.nEnemyCount);
 			Assert.Equal(1u, Data.sd.break_num);
 			Assert.Equal(STATE.BATTLE, Data.is_state);
 			Assert.Contains("Enemy defeated!", p.Look);
-			for(int i = 1; i < Data.nEnemyCountMAX; i++){ Data.Enemy[i].RandamBreak(500); }
+			for(int i = 1; i < Data.nEnemyCountMAX; i++){ Data.Enemy[i].RandomBreak(500); }
 			p.Do("wait 0.1");
 			Assert.Equal(0, Data.nEnemyCount);
 			Assert.Equal(1, Data.eventroot.step);
@@ -159,7 +159,7 @@ public class RulesTests {
 			pc.damage(5);
 			Assert.Equal(44, Data.sd.hp);
 			//敵の攻撃の子は撃った敵のダメージ（最初の敵が倒れたあとも）
-			Data.Enemy[0].RandamBreak(500);
+			Data.Enemy[0].RandomBreak(500);
 			p.Do("wait 0.1");
 			pc.muteki_time = 0;
 			pc.PowUpTime = 0;

@@ -159,7 +159,7 @@ public class BlockRoot : MonoBehaviour {
 	}
 
 	//撤退：ブロックを返して止まる
-	public void DaedBlock(){
+	public void DeadBlock(){
 		state = 3;
 		isCalc = false;
 		foreach(BlockController b in blocks){
@@ -168,7 +168,7 @@ public class BlockRoot : MonoBehaviour {
 	}
 
 	//ランダムにnum個壊す
-	public void RandamBreak(int num){
+	public void RandomBreak(int num){
 		List<BlockController> list = new List<BlockController>();
 		foreach(BlockController b in blocks){
 			if(Live(b)){ list.Add(b); }

@@ -24,7 +24,7 @@ public class EffectRoot : MonoBehaviour {
 	}
 
 	//アイテムのアイコンが飛び出す（999はレアオーブでアイコンなし）
-	public void PlayEff_Bounsu(Vector3 pos, int no){
+	public void PlayEff_Bonus(Vector3 pos, int no){
 		Sprite sprite = (no < Data.item_sprites.Length) ? Data.item_sprites[no] : null;
 		GameObject obj = MakeSprite(sprite, pos, 0.8f);
 		iTween.MoveAdd(obj, iTween.Hash("y", 1.0f, "time", 0.8f, "easetype", iTween.EaseType.easeInOutQuad));

@@ -66,7 +66,7 @@ public class EventRoot : MonoBehaviour {
 								Data.sd.TownTalk[mugen_town_no, 0] = (byte)battle_num;
 							}
 							// バトル開始
-							MugenBatlle(mugen_town_no*2+battle_num+UnityEngine.Random.Range(0,3));
+							MugenBattle(mugen_town_no*2+battle_num+UnityEngine.Random.Range(0,3));
 							// 雰囲気
 							Data.sol.intensity = -0.5f;
 							return;
@@ -168,7 +168,7 @@ public class EventRoot : MonoBehaviour {
 			case 3:
 			case 4:
 			case 5:
-				if((Data.ui.GetMessActhive() && wait > 1.0f) || (!Data.ui.GetMessActhive() && step != 3) || (step == 3  && wait > 0.5f)){
+				if((Data.ui.GetMessActive() && wait > 1.0f) || (!Data.ui.GetMessActive() && step != 3) || (step == 3  && wait > 0.5f)){
 					if(step2 == 0){
 						// ●レベルアップ
 						if(Data.e0[step-3] == 100){
@@ -365,10 +365,10 @@ public class EventRoot : MonoBehaviour {
 					Data.ui.SetArrowImage(7);
 					Data.is_state = STATE.BATTLE;
 					if(battle_num_max == 0){
-						if(Data.nGideNum < 3){
+						if(Data.nGuideNum < 3){
 							Data.ui.SetUnderMessage(Data.txt[35]);
 							Data.ui.SetUnderMessage(Data.txt[36]);
-							Data.nGideNum ++;
+							Data.nGuideNum ++;
 						}
 					}
 					else if(battle_num_max == 1){
@@ -387,7 +387,7 @@ public class EventRoot : MonoBehaviour {
 						for(int i=0;i<Data.nEnemyCountMAX;i++){
 							if(Data.Enemy[i] != null){
 								Data.Enemy[i].mySpriteRenderer.material.color = new Color(10f,10f,10f,0.75f);
-								Data.Enemy[i].RandamBreak(1500);
+								Data.Enemy[i].RandomBreak(1500);
 							}
 						}
 					}
@@ -520,7 +520,7 @@ public class EventRoot : MonoBehaviour {
 				Data.is_state = STATE.EVENT_1;
 				for(int i=0;i<Data.nEnemyCountMAX;i++){
 					if(Data.Enemy[i] != null){
-						Data.Enemy[i].DaedBlock();
+						Data.Enemy[i].DeadBlock();
 						iTween.ColorTo(Data.Enemy[i].gameObject,Color.clear, 1);
 						iTween.ColorTo(Data.Enemy[i].myShadow,Color.clear, 1);
 						Destroy(Data.Enemy[i].gameObject,1);
@@ -876,13 +876,13 @@ public class EventRoot : MonoBehaviour {
 				Data.ui.SetMessage(Data.txt[53],-1);
 			}
 			else if(getNo == 354){
-				bool ischack = true;
+				bool ischeck = true;
 				for(int i=0;i<64*64;i++){
 					if(Data.mapdata.layer2_old.Get(i%64,i/64) - 448 == topen){
-						if(Data.GetFlag(i) == 0 && Data.GetFlag(i+4096) == 0 && (Data.PosX != i%64 || Data.PosY != i/64)){ischack = false;break;}
+						if(Data.GetFlag(i) == 0 && Data.GetFlag(i+4096) == 0 && (Data.PosX != i%64 || Data.PosY != i/64)){ischeck = false;break;}
 					}
 				}
-				if(ischack){
+				if(ischeck){
 					Data.eventroot.DirectEvent(9);
 				}
 				else{Data.ui.SetMessage(Data.txt[54],-1);}
@@ -904,7 +904,7 @@ public class EventRoot : MonoBehaviour {
 				Data.ui.SetMessage(msg,-1);
 			} else if(getNo == 424){
 				Vector3 ef_pos = new Vector3(Data.PosX*16,Data.PosY*-16,0);
-				Data.effectroot.PlayEff_Bounsu(ef_pos,getNo);
+				Data.effectroot.PlayEff_Bonus(ef_pos,getNo);
 				int getgold = Data.sd.maxhp/6;
 				if(Data.sd.item[201] != 0){getgold += Data.sd.item[201]*5;}
 				Data.AddHp(getgold);
@@ -914,7 +914,7 @@ public class EventRoot : MonoBehaviour {
 			}
 			else if(getNo == 423){
 				Vector3 ef_pos = new Vector3(Data.PosX*16,Data.PosY*-16,0);
-				Data.effectroot.PlayEff_Bounsu(ef_pos,getNo);
+				Data.effectroot.PlayEff_Bonus(ef_pos,getNo);
 				int getgold = Data.sd.maxmp/4;
 				if(Data.sd.item[202] != 0){getgold += Data.sd.item[202]*5;}
 				Data.AddMp(getgold);
@@ -974,15 +974,15 @@ public class EventRoot : MonoBehaviour {
 		return true;
 	}
 	// ●無限ダンジョン
-	public void MugenBatlle(int batle_No){
+	public void MugenBattle(int battle_No){
 		int rate = 0;
-		batle_No = (mugen_town_no*15+UnityEngine.Random.Range(0,30))%120;
+		battle_No = (mugen_town_no*15+UnityEngine.Random.Range(0,30))%120;
 
 		for (int i = 0; i < Data.csv_ev.Length; i++) {
 			if (Data.csv_ev[i].X_CHIP == -1) {continue;}
 			if (CheckFlag(i) == true) {continue;}
 			if (Data.csv_ev[i].TYPE == 'e') {
-				if (rate == batle_No) {
+				if (rate == battle_No) {
 					GoEvent(i);break;
 				}
 				rate ++;
@@ -1580,7 +1580,7 @@ public class EventRoot : MonoBehaviour {
 			// パワーモード
 			if(Data.is_bonus == 3){
 				Data.sd.inn_time = DateTime.Now.Ticks;
-				Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos,423);
+				Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos,423);
 				Data.AddHp(9999);
 				Data.AddMp(9999);
 				Data.AddSp(99999);
@@ -1638,7 +1638,7 @@ public class EventRoot : MonoBehaviour {
 						battle_num_max = 99;
 						battle_num = 0;
 						Data.nEnemyCount = 0;
-						MugenBatlle(mugen_town_no*2+battle_num+UnityEngine.Random.Range(0,3));
+						MugenBattle(mugen_town_no*2+battle_num+UnityEngine.Random.Range(0,3));
 					}
 				}
 			}

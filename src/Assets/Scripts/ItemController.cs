@@ -55,14 +55,14 @@ public class ItemController : MonoBehaviour
 			i_gage.enabled = true;
 			if(item_no < 189)
 			{
-				byte ii = 0;
+				byte expSum = 0;
 				for(; level < 5; level ++)
 				{
-					ii += Data.EQ_EXP[level];
-					if(ball < ii){
+					expSum += Data.EQ_EXP[level];
+					if(ball < expSum){
 						i_gage.sprite = Data.item_sprites[level];
 						break;
-					}else if(ball == ii){
+					}else if(ball == expSum){
 						i_gage.sprite = Data.item_sprites[level+1];
 						level++;
 						break;

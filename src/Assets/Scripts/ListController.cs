@@ -338,7 +338,7 @@ public class ListController : MonoBehaviour {
 				Data.sd.TownShop[TownNo,TownNum]++;//購入カウント
 				Data.ui.SetMessage(Data.txt[108],-1);//ありがとう
 				Data.save();//購入履歴のセーブ　のつもり
-				Data.ui.ChackTownImage();//街に変化
+				Data.ui.CheckTownImage();//街に変化
 			}
 		}
 		Data.ui.UpdateListALL();
@@ -427,7 +427,7 @@ public class ListController : MonoBehaviour {
 				Data.ui.SetMessage(Data.txt[115],-1);
 				Sound.PlaySe("item_get",-1);
 				Data.save();//購入履歴のセーブ　のつもり
-				Data.ui.ChackTownImage();
+				Data.ui.CheckTownImage();
 				t_text.color = new Color(0.75f, 1f, 1f ,1f);//アイテム受け取ったのでちょっと薄く
 			}
 			Type = 4;//処理修了

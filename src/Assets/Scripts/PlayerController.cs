@@ -175,7 +175,7 @@ public class PlayerController : MonoBehaviour
 		{
 			this.time -= Time.deltaTime;
 		}
-		this.CalcComb();
+		this.CalcCombo();
 		if (Input.GetKeyDown(KeyCode.Delete))
 		{
 			for (int j = 0; j < Data.nEnemyCountMAX; j++)
@@ -183,7 +183,7 @@ public class PlayerController : MonoBehaviour
 				if (Data.Enemy[j] != null)
 				{
 					Data.Enemy[j].mySpriteRenderer.material.color = new Color(10f, 10f, 10f, 0.75f);
-					Data.Enemy[j].RandamBreak(50 + Data.Enemy[j].BleakNumMax);
+					Data.Enemy[j].RandomBreak(50 + Data.Enemy[j].BleakNumMax);
 				}
 			}
 		}
@@ -256,10 +256,10 @@ public class PlayerController : MonoBehaviour
 					Data.sol.intensity = 0f;
 				}
 			}
-			if (Data.nGideNum == 0)
+			if (Data.nGuideNum == 0)
 			{
 				Data.ui.SetMessage(Data.txt[121], -3);
-				Data.nGideNum++;
+				Data.nGuideNum++;
 			}
 			if (this.time <= 0f && isClickArea == 2)
 			{
@@ -585,7 +585,7 @@ public class PlayerController : MonoBehaviour
 			{
 				dragVec = -dragVec;
 			}
-			float sqrMagnitude = Vector3.Magnitude(dragVec);
+			float dragLength = Vector3.Magnitude(dragVec);
 			float nearestDist = 999f;
 			int nearestIndex = 0;
 			for (int k = 0; k < Data.nEnemyCountMAX; k++)
@@ -629,7 +629,7 @@ public class PlayerController : MonoBehaviour
 					}
 					this.move_vec *= 1f - stopRate;
 				}
-				if (sqrMagnitude > 40f)
+				if (dragLength > 40f)
 				{
 					float aimAngle = Mathf.Atan2(dragVec.y, dragVec.x) * 57.29578f - 90f;
 					float z = Mathf.LerpAngle(base.transform.eulerAngles.z, aimAngle, 10f * Time.deltaTime);
@@ -637,11 +637,11 @@ public class PlayerController : MonoBehaviour
 					if (this.teme_time <= 0f)
 					{
 						this.teme_time = 0.03f;
-						Data.PlayEffectOverLoad(EFF_MOVE.ARROW, 0, this.pos, aimAngle, sqrMagnitude * 0.035f);
+						Data.PlayEffectOverLoad(EFF_MOVE.ARROW, 0, this.pos, aimAngle, dragLength * 0.035f);
 					}
 				}
 			}
-			if (isClickArea == 3 && sqrMagnitude > 40f)
+			if (isClickArea == 3 && dragLength > 40f)
 			{
 				if (Data.playercontroller.PowUpType == 4)
 				{
@@ -657,7 +657,7 @@ public class PlayerController : MonoBehaviour
 				Sound.PlaySe("attack", -1);
 				this.BleakNum = 0;
 			}
-			if (sqrMagnitude <= 40f && isClickArea == 3 && this.skill_time <= 0f)
+			if (dragLength <= 40f && isClickArea == 3 && this.skill_time <= 0f)
 			{
 				byte skillId = Data.csv_item[Data.sd.equip[0]].ETC;
 				int skillCost = 5;
@@ -719,7 +719,7 @@ public class PlayerController : MonoBehaviour
 									if (Data.Enemy[l] != null)
 									{
 										Data.Enemy[l].mySpriteRenderer.material.color = new Color(10f, 10f, 10f, 0.75f);
-										Data.Enemy[l].RandamBreak(2 + skillLv + Data.Enemy[l].BleakNumMax);
+										Data.Enemy[l].RandomBreak(2 + skillLv + Data.Enemy[l].BleakNumMax);
 									}
 								}
 								break;
@@ -731,26 +731,26 @@ public class PlayerController : MonoBehaviour
 								break;
 							case 18:
 								this.skill_time = 0.8f;
-								Data.effectroot.PlayEff_Bounsu (this.pos, 423);
+								Data.effectroot.PlayEff_Bonus (this.pos, 423);
 								Data.AddHp (10 + skillLv * 2);
 								break;
 							case 30:
 								this.skill_time = 5f;
-								Data.effectroot.PlayEff_Bounsu (this.pos, 422);
+								Data.effectroot.PlayEff_Bonus (this.pos, 422);
 								this.PowUpTime = 5 + skillLv;
 								this.PowUpType = 1;
 								Data.effectroot.PlayEff_Attack (base.gameObject, 4.5f);
 								break;
 							case 31:
 								this.skill_time = 5f;
-								Data.effectroot.PlayEff_Bounsu (this.pos, 420);
+								Data.effectroot.PlayEff_Bonus (this.pos, 420);
 								this.PowUpTime = 5 + skillLv;
 								this.PowUpType = 2;
 								Data.effectroot.PlayEff_Attack (base.gameObject, 4.5f);
 								break;
 							case 32:
 								this.skill_time = 5f;
-								Data.effectroot.PlayEff_Bounsu (this.pos, 421);
+								Data.effectroot.PlayEff_Bonus (this.pos, 421);
 								this.PowUpTime = 5 + skillLv;
 								this.PowUpType = 3;
 								Data.effectroot.PlayEff_Attack (base.gameObject, 4.5f);
@@ -873,7 +873,7 @@ public class PlayerController : MonoBehaviour
 		this.pos.z = 0f;
 	}
 	
-	private void CalcComb()
+	private void CalcCombo()
 	{
 		if (this.fComboTime > 0f)
 		{

@@ -5,7 +5,7 @@ public class UIController : MonoBehaviour
 {	// マップ、メニュー、メッセージとか
 	public int MenuNo_next=-1;
 	float MessageSpeed=4;
-	bool EventStert=true;
+	bool EventStart=true;
 	int event_y=75;
 	[SerializeField][Header("基本ゲームオブジェ")] GameObject menu_UP;
 	[SerializeField] GameObject menu_DOWN;
@@ -648,7 +648,7 @@ public class UIController : MonoBehaviour
 	{	
 		if(Data.is_state == STATE.BATTLE){
 			Data.sol.intensity=1;
-			Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos,421);
+			Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos,421);
 			float ps_cost=4;
 			if(Data.sd.item[241]>0){
 				ps_cost+=Data.sd.item[241] * 0.15f;
@@ -699,7 +699,7 @@ public class UIController : MonoBehaviour
 			i_Bar.sprite=Data.ui.ui_sprites[10];
 		}
 	}
-	public void ChackTownImage()
+	public void CheckTownImage()
 	{
 		bool shopok=false;
 		if(Data.is_shop){
@@ -801,7 +801,7 @@ public class UIController : MonoBehaviour
 			// 特殊地形の場合
 			iTwe( town_pos.anchoredPosition.x, -396, 0.25f,iTween.EaseType.easeInOutQuad, "UpdateTownMove", "CompleteTownMove");
 		}
-		ChackTownImage();
+		CheckTownImage();
 		
 		if(OpenTown==0){
 			if(Data.is_shop || Data.is_quest ){
@@ -1128,7 +1128,7 @@ public class UIController : MonoBehaviour
 		if(menu_back.color.a<=0){
 			menu_back.gameObject.SetActive(false);
 		}else{
-			EventStert=true;
+			EventStart=true;
 		}
 	}
 	void UpdateFace( float value )
@@ -1444,7 +1444,7 @@ public class UIController : MonoBehaviour
 		}
 		SetEquip();
 	}
-	public bool GetMessActhive()
+	public bool GetMessActive()
 	{
 		return meswindow.gameObject.activeSelf;
 	}
@@ -1486,7 +1486,7 @@ public class UIController : MonoBehaviour
 				menu_back.gameObject.SetActive(true);
 				menu_back.color=new Color32(  0, 0, 0, 0);
 				
-				EventStert=false;
+				EventStart=false;
 				iTwe( 0,0.6f, 1,iTween.EaseType.linear, "UpdateMenuBack", "CompleteMenuBack");
 				
 				MessageCount=0;
@@ -1538,7 +1538,7 @@ public class UIController : MonoBehaviour
 	}
 	void Update()
 	{
-		if(!EventStert){
+		if(!EventStart){
 			return;
 		}
 		if(Messagedelay>0){

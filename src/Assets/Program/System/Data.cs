@@ -162,7 +162,7 @@ public class Data : MonoBehaviour {
 	public static int nEnemyCount = 0;//Battle現在数
 	public static int nEnemyCountMAX = 0;//Battle何匹配置されたかの最大数、Background管理と倒した数業用
 	public static int nEnemyLast = 0;//最後に出したエネミー
-	public	static int	nGideNum = 0;//ガイドするアイテムの番号
+	public	static int	nGuideNum = 0;//ガイドするアイテムの番号
 
 	public	static	BlockRoot[]	Enemy;
 
@@ -255,7 +255,7 @@ public class Data : MonoBehaviour {
 			//毎フレーム計算を分けてシステム管理させる。こうしたほうが軽くなるのか･･･
 	        update = 0;
 
-		nGideNum = 0;
+		nGuideNum = 0;
 		//影を呼び出す準備
 		ShadowPrefab = (GameObject)Resources.Load("Enemys/mon_Shadow");
 		//ブロックを呼び出す準備

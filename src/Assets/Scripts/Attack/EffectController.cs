@@ -19,7 +19,7 @@ public class EffectController : MonoBehaviour
 		USE_CHILD = 0x200,
 		USE_ACCELE = 0x800,
 		USE_HITEND = 0x1000,
-		USE_ATTACTH = 0x2000
+		USE_ATTACH = 0x2000
 	}
 
 	public EFF_MOVE movetype = EFF_MOVE.NONE;
@@ -460,7 +460,7 @@ public class EffectController : MonoBehaviour
 		}
 		case EFF_MOVE.AURA:
 		case EFF_MOVE.RING2:
-			flag |= EffFlag.USE_HIT | EffFlag.USE_ATTACTH;
+			flag |= EffFlag.USE_HIT | EffFlag.USE_ATTACH;
 			if (move == EFF_MOVE.RING2)
 			{
 				chip_S = chip_E = 12;
@@ -704,7 +704,7 @@ public class EffectController : MonoBehaviour
 			break;
 		case EFF_MOVE.ENEMY_AURA:
 			chip_S = chip_E = 24;
-			flag |= EffFlag.USE_ATTACTH;
+			flag |= EffFlag.USE_ATTACH;
 			scale_add = new Vector3(-2f, 0f, 0f);
 			flag |= EffFlag.USE_MUL_SCL;
 			white = new Color32(255, 255, 255, 0);
@@ -1091,7 +1091,7 @@ public class EffectController : MonoBehaviour
 					base.transform.position = position;
 				}
 			}
-			if (FlagC(EffFlag.USE_ATTACTH) && Data.Enemy[useID] != null && Data.Enemy[useID].gameObject != null)
+			if (FlagC(EffFlag.USE_ATTACH) && Data.Enemy[useID] != null && Data.Enemy[useID].gameObject != null)
 			{
 				base.transform.position = Data.Enemy[useID].gameObject.transform.position;
 			}
@@ -1190,28 +1190,28 @@ public class EffectController : MonoBehaviour
 							{
 								if (movetype == EFF_MOVE.BORNUS_GARD)
 								{
-									Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos, 422);
+									Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos, 422);
 									Data.playercontroller.PowUpTime = 5f;
 									Data.playercontroller.PowUpType = 1;
 									Data.effectroot.PlayEff_Attack(Data.playercontroller.gameObject, 5f);
 								}
 								else if (movetype == EFF_MOVE.BORNUS_POWER)
 								{
-									Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos, 420);
+									Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos, 420);
 									Data.playercontroller.PowUpTime = 5f;
 									Data.playercontroller.PowUpType = 2;
 									Data.effectroot.PlayEff_Attack(Data.playercontroller.gameObject, 5f);
 								}
 								else if (movetype == EFF_MOVE.BORNUS_SPEED)
 								{
-									Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos, 421);
+									Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos, 421);
 									Data.playercontroller.PowUpTime = 5f;
 									Data.playercontroller.PowUpType = 3;
 									Data.effectroot.PlayEff_Attack(Data.playercontroller.gameObject, 5f);
 								}
 								else if (movetype == EFF_MOVE.BORNUS_HEART)
 								{
-									Data.effectroot.PlayEff_Bounsu(Data.playercontroller.pos, 423);
+									Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos, 423);
 									Data.AddHp(10);
 								}
 								else if (movetype != EFF_MOVE.BORNUS_SKILL)
