@@ -160,19 +160,19 @@ public class BlockController : MonoBehaviour {
 						if(colorType == 2)//マナ回収
 						{
 							Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos,423);
-							Data.AddMp(1 + Data.sd.item[195]);
+							Data.AddMp(1 + Data.sd.item[Data.i_DOT_MP]);
 							Sound.PlaySe("heal",-1);
 						}
 						else if(colorType == 3)//HP回収
 						{
 							Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos,424);
-							Data.AddHp(1 + Data.sd.item[194]);
+							Data.AddHp(1 + Data.sd.item[Data.i_DOT_HP]);
 							Sound.PlaySe("heal",-1);
 						}
 						else if (colorType == 4)	//最大のレアオーブ回収
 						{
 							Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos, 999);
-							Data.AddSp(200 + Data.sd.item[196] * 20);
+							Data.AddSp(200 + Data.sd.item[Data.i_DOT_POW] * 20);
 							Sound.PlaySe("heal",-1);
 						}
 						else							//ゴールド回収
@@ -284,17 +284,17 @@ public class BlockController : MonoBehaviour {
 				if(block_root.ID ==  20){ drop_rate += 20; }
 				if(block_root.ID ==  39){ drop_rate += 30; }
 				if(block_root.ID ==  40){ drop_rate += 40; }
-				if(Data.playercontroller.nComboNum >= 5 && Data.sd.item[238] > 0 )	//コインボーナス効果
+				if(Data.playercontroller.nComboNum >= 5 && Data.sd.item[Data.i_HIT_DOT] > 0 )	//コインボーナス効果
 				{
-					drop_rate += ( Data.playercontroller.nComboNum * (10 + Data.sd.item[238]*2)/100 + 1);
+					drop_rate += ( Data.playercontroller.nComboNum * (10 + Data.sd.item[Data.i_HIT_DOT]*2)/100 + 1);
 				}
-				if(Data.playercontroller.PowUpTime > 0f && Data.playercontroller.PowUpType == 4 && Data.sd.item[243] > 0){ drop_rate += Data.sd.item[243]*2; }	// Extraコイン増加
+				if(Data.playercontroller.PowUpTime > 0f && Data.playercontroller.PowUpType == 4 && Data.sd.item[Data.i_BST_DOT] > 0){ drop_rate += Data.sd.item[Data.i_BST_DOT]*2; }	// Extraコイン増加
 				Data.PlayEffectBlockBlack(transform.position,0,0.3f,mySpriteRenderer.color);
 				if(block_root.isbig != 0){
 					Data.PlayEffectBlockBlack(transform.position,0,0.3f,mySpriteRenderer.color);
 				}
 
-				if(Random.Range(0,100) < drop_rate + Data.sd.item[205]*2 && Data.eventroot.battle_num_max != 99)
+				if(Random.Range(0,100) < drop_rate + Data.sd.item[Data.i_UP_DOT]*2 && Data.eventroot.battle_num_max != 99)
 				{
 					type = Block.TYPE.COIN;
 					mySpriteRenderer.sprite = Data.sprites[0];

@@ -90,8 +90,8 @@ public class EventRoot : MonoBehaviour {
 				}
 				if(wait > 1.5f && step2 == 1){
 					// ●アイテム効果
-					if(Data.sd.item[199] > 0){Data.AddHp(Data.sd.item[199]);}
-					if(Data.sd.item[200] > 0){Data.AddMp(Data.sd.item[200]);}
+					if(Data.sd.item[Data.i_MOVE_HP] > 0){Data.AddHp(Data.sd.item[Data.i_MOVE_HP]);}
+					if(Data.sd.item[Data.i_MOVE_MP] > 0){Data.AddMp(Data.sd.item[Data.i_MOVE_MP]);}
 
 					// ●ゴールド獲得
 					string mess = string.Empty;
@@ -219,7 +219,7 @@ public class EventRoot : MonoBehaviour {
 								else if (Data.nEnemyLast == 20 || Data.nEnemyLast == 40) {
 									step = 8;
 								}
-								else if(is_Boss != 1 && UnityEngine.Random.Range(0,1000) < (250+Data.sd.item[206]*40)){
+								else if(is_Boss != 1 && UnityEngine.Random.Range(0,1000) < (250+Data.sd.item[Data.i_UP_SOUL]*40)){
 									step = 8;
 								}
 							}
@@ -324,10 +324,10 @@ public class EventRoot : MonoBehaviour {
 					}
 					if(battle_num_max != 0 || Data.nEnemyLast == 20 || Data.nEnemyLast == 40){
 						int rnda = UnityEngine.Random.Range(0, 4);
-						if (rnda == 0) {getitem = 235;}
-						else if (rnda == 1) {getitem = 236;}
-						else if (rnda == 2) {getitem = 191;}
-						else if (rnda == 3) {getitem = 192;}
+						if (rnda == 0) {getitem = Data.i_HP2;}
+						else if (rnda == 1) {getitem = Data.i_MP2;}
+						else if (rnda == 2) {getitem = Data.i_STR2;}
+						else if (rnda == 3) {getitem = Data.i_DEF2;}
 					} else if (Data.en[Data.nEnemyLast].BMP != 0 && Data.sd.item[Data.en[Data.nEnemyLast].BMP] == 0) {
 						getitem = Data.en[Data.nEnemyLast].BMP;
 					}
@@ -408,8 +408,8 @@ public class EventRoot : MonoBehaviour {
 					// ●金額取得
 					getsilver = GoldRate_EQ()*10;
 					// ●指輪の分引く
-					if(Data.sd.item[250] > 0){
-						int bairitsu = 100 - (Data.sd.item[250]*2);
+					if(Data.sd.item[Data.i_INF_SHOP2] > 0){
+						int bairitsu = 100 - (Data.sd.item[Data.i_INF_SHOP2]*2);
 						if(bairitsu <= 30) {bairitsu = 30;}
 						getsilver = (getsilver * bairitsu)/100;
 					}
@@ -550,8 +550,8 @@ public class EventRoot : MonoBehaviour {
 			// ●回復
 			case 31:
 					int serve_gold = GoldRate()*10;
-					if(Data.sd.item[249] > 0){
-						int serve_num = Data.sd.item[249];
+					if(Data.sd.item[Data.i_INF_SHOP1] > 0){
+						int serve_num = Data.sd.item[Data.i_INF_SHOP1];
 						if(serve_num > 35) {serve_num = 35;}
 						serve_gold = (serve_gold * (100 - (serve_num*2)))/100;
 					}
@@ -859,8 +859,8 @@ public class EventRoot : MonoBehaviour {
 					else{Data.ui.SetMessage(Data.txt[50],-1);}
 				}else{
 					// ●装備の指輪の分引く
-					if(Data.sd.item[250] > 0){
-						int bairitsu = Data.sd.item[250];
+					if(Data.sd.item[Data.i_INF_SHOP2] > 0){
+						int bairitsu = Data.sd.item[Data.i_INF_SHOP2];
 						if(bairitsu > 35) {bairitsu = 35;}
 						getgold = (getgold * (100 - (bairitsu*2)))/100;
 					}
@@ -890,10 +890,10 @@ public class EventRoot : MonoBehaviour {
 				Vector3 ef_pos = new Vector3(Data.PosX*16,Data.PosY*-16,0);
 				int getgold;
 				if(getNo == 418){
-					getgold = GoldRate()*14*(100 + (Data.sd.item[203])*5)/100;
+					getgold = GoldRate()*14*(100 + (Data.sd.item[Data.i_MAP_BOX])*5)/100;
 				}
 				else{
-					getgold = GoldRate()*7*(100 + (Data.sd.item[204])*5)/100;
+					getgold = GoldRate()*7*(100 + (Data.sd.item[Data.i_MAP_GOLD])*5)/100;
 				}
 				Data.sd.gold += (uint)getgold;
 				Data.ui.SetCoin();
@@ -906,7 +906,7 @@ public class EventRoot : MonoBehaviour {
 				Vector3 ef_pos = new Vector3(Data.PosX*16,Data.PosY*-16,0);
 				Data.effectroot.PlayEff_Bonus(ef_pos,getNo);
 				int getgold = Data.sd.maxhp/6;
-				if(Data.sd.item[201] != 0){getgold += Data.sd.item[201]*5;}
+				if(Data.sd.item[Data.i_MAP_HP] != 0){getgold += Data.sd.item[Data.i_MAP_HP]*5;}
 				Data.AddHp(getgold);
 				Data.ui.SetMessage(Data.txt[57] + getgold + Data.txt[58],-1);
                 Data.playercontroller.time = 0.75f;
@@ -916,7 +916,7 @@ public class EventRoot : MonoBehaviour {
 				Vector3 ef_pos = new Vector3(Data.PosX*16,Data.PosY*-16,0);
 				Data.effectroot.PlayEff_Bonus(ef_pos,getNo);
 				int getgold = Data.sd.maxmp/4;
-				if(Data.sd.item[202] != 0){getgold += Data.sd.item[202]*5;}
+				if(Data.sd.item[Data.i_MAP_MP] != 0){getgold += Data.sd.item[Data.i_MAP_MP]*5;}
 				Data.AddMp(getgold);
 				Data.ui.SetMessage(Data.txt[59] + getgold + Data.txt[60],-1);
                 Data.playercontroller.time = 0.75f;
@@ -1156,13 +1156,13 @@ public class EventRoot : MonoBehaviour {
 			next_ok = true;
 			Data.playercontroller.time = 1.5f;
 			if(Data.csv_item[getitem].TYPE < 30 && Data.sd.item[getitem] != 0){
-				if(Data.csv_ev[no].TYPE == 'i'){getitem = 248;}
+				if(Data.csv_ev[no].TYPE == 'i'){getitem = Data.i_REA_ALL;}
 				else {
 					int ran = UnityEngine.Random.Range(0,4);
-					if (ran == 0) {getitem = 235;}
-					else if (ran == 1) {getitem = 236;}
-					else if (ran == 2) {getitem = 191;}
-					else if (ran == 3) {getitem = 192;}
+					if (ran == 0) {getitem = Data.i_HP2;}
+					else if (ran == 1) {getitem = Data.i_MP2;}
+					else if (ran == 2) {getitem = Data.i_STR2;}
+					else if (ran == 3) {getitem = Data.i_DEF2;}
 				}
 			}
 			Data.GetItem(getitem);
@@ -1188,8 +1188,8 @@ public class EventRoot : MonoBehaviour {
 				switch(mess[1]){
 				case '0':
 					num = GoldRate()*10;
-					if(Data.sd.item[249] > 0){
-						int bairitsu = Data.sd.item[249];
+					if(Data.sd.item[Data.i_INF_SHOP1] > 0){
+						int bairitsu = Data.sd.item[Data.i_INF_SHOP1];
 						if(bairitsu > 35) {bairitsu = 35;}
 						num = (num * (100 - (bairitsu*2)))/100;
 					}
@@ -1197,8 +1197,8 @@ public class EventRoot : MonoBehaviour {
 					break;
 				case '1':
 					num = GoldRate_EQ()*10;
-					if(Data.sd.item[250] > 0){
-						int bairitsu = Data.sd.item[250];
+					if(Data.sd.item[Data.i_INF_SHOP2] > 0){
+						int bairitsu = Data.sd.item[Data.i_INF_SHOP2];
 						if(bairitsu > 35) {bairitsu = 35;}
 						num = (num * (100 - (bairitsu*2)))/100;
 					}
@@ -1406,7 +1406,7 @@ public class EventRoot : MonoBehaviour {
 					step = 8;
 					Data.mapdata.update_chip_this(Data.PosX, Data.PosY);
 				}
-				else if(is_Boss != 1 && UnityEngine.Random.Range(0,1000) < (200+Data.sd.item[206]*40)){
+				else if(is_Boss != 1 && UnityEngine.Random.Range(0,1000) < (200+Data.sd.item[Data.i_UP_SOUL]*40)){
 					step = 8;
 				}
 				else{step ++;}
@@ -1592,7 +1592,7 @@ public class EventRoot : MonoBehaviour {
 				Vector3 ef_pos = new Vector3(Data.PosX*16,Data.PosY*-16,0);
 				long span = 300;
 				long i = ((DateTime.Now.Ticks-Data.sd.neko_time) / 10000000)/ span + 1;
-				long num = i * GoldRate() * 10 * (100 + Data.sd.item[213]*5) / 1500 + 1;
+				long num = i * GoldRate() * 10 * (100 + Data.sd.item[Data.i_BONUS1]*5) / 1500 + 1;
 				if(num > 500000){num = 500000;}
 				if(num < 100){num = 100;}
 				Data.sd.etc_int[1] += 12;
@@ -1606,7 +1606,7 @@ public class EventRoot : MonoBehaviour {
 			}else{
 				Vector3 ef_pos = new Vector3(Data.PosX*16,Data.PosY*-16,0);
 				int num = 0;
-				num = GoldRate()*7*(100 + (Data.sd.item[214])*5)/100;
+				num = GoldRate()*7*(100 + (Data.sd.item[Data.i_BONUS2])*5)/100;
 				Data.sd.sub_time = DateTime.Now.Ticks;
 				Data.sd.gold += (uint)num;
 				Data.ui.SetCoin();
@@ -1623,8 +1623,8 @@ public class EventRoot : MonoBehaviour {
 			// ●金額取得
 			int getgold = GoldRate()*10;
 			//GOLD
-			if(Data.sd.item[249] > 0){
-				int bairitsu = Data.sd.item[249];
+			if(Data.sd.item[Data.i_INF_SHOP1] > 0){
+				int bairitsu = Data.sd.item[Data.i_INF_SHOP1];
 				if(bairitsu > 35) {bairitsu = 35;}
 				getgold = (getgold * (100 - (bairitsu*2)))/100;
 			}

@@ -140,19 +140,19 @@ public class ItemController : MonoBehaviour
 					i_gage.enabled = false;
 				}
 
-				if(item_no == 233 || item_no == 234 || item_no == 235 || item_no == 236
-				 ||item_no == 189 || item_no == 190 || item_no == 191 || item_no == 192)
+				if(item_no == Data.i_HP1 || item_no == Data.i_MP1 || item_no == Data.i_HP2 || item_no == Data.i_MP2
+				 ||item_no == Data.i_STR1 || item_no == Data.i_DEF1 || item_no == Data.i_STR2 || item_no == Data.i_DEF2)
 				{
 					float fu = 0.0f;
-					if(item_no == 233)fu = Data.sd.etc[6];
-					if(item_no == 234)fu = Data.sd.etc[7];
-					if(item_no == 235)fu = Data.sd.etc[8];
-					if(item_no == 236)fu = Data.sd.etc[9];
+					if(item_no == Data.i_HP1)fu = Data.sd.etc[6];
+					if(item_no == Data.i_MP1)fu = Data.sd.etc[7];
+					if(item_no == Data.i_HP2)fu = Data.sd.etc[8];
+					if(item_no == Data.i_MP2)fu = Data.sd.etc[9];
 
-					if(item_no == 189)fu = Data.sd.etc[10];
-					if(item_no == 190)fu = Data.sd.etc[11];
-					if(item_no == 191)fu = Data.sd.etc[12];
-					if(item_no == 192)fu = Data.sd.etc[13];
+					if(item_no == Data.i_STR1)fu = Data.sd.etc[10];
+					if(item_no == Data.i_DEF1)fu = Data.sd.etc[11];
+					if(item_no == Data.i_STR2)fu = Data.sd.etc[12];
+					if(item_no == Data.i_DEF2)fu = Data.sd.etc[13];
 
 					i_gage.fillAmount = 0.25f + (fu / 10) * 0.75f;
 
@@ -196,37 +196,37 @@ public class ItemController : MonoBehaviour
 			bool isEQ = false;
 			if(Data.csv_item[item_no].TYPE == 0)
 			{
-				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[217]])isEQ = true;
+				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[Data.i_LB_WS]])isEQ = true;
 			}
 			if(Data.csv_item[item_no].TYPE == 1)
 			{
-				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[218]])isEQ = true;
+				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[Data.i_LB_WB]])isEQ = true;
 			}
 			if(Data.csv_item[item_no].TYPE == 2)
 			{
-				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[219]])isEQ = true;
+				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[Data.i_LB_WL]])isEQ = true;
 			}
 			if(Data.csv_item[item_no].TYPE == 3)
 			{
-				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[220]])isEQ = true;
+				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[Data.i_LB_WR]])isEQ = true;
 			}
 
 			if(Data.csv_item[item_no].TYPE == 10)
 			{
-				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[221]])isEQ = true;
+				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[Data.i_LB_A1]])isEQ = true;
 			}
 			if(Data.csv_item[item_no].TYPE == 11)
 			{
-				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[222]])isEQ = true;
+				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[Data.i_LB_A2]])isEQ = true;
 			}
 
 			if(Data.csv_item[item_no].TYPE == 20)
 			{
-				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[223]])isEQ = true;
+				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[Data.i_LB_H1]])isEQ = true;
 			}
 			if(Data.csv_item[item_no].TYPE == 21)
 			{
-				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[224]])isEQ = true;
+				if(Data.sd.item[item_no] >= Data.EQ_EXP2[1 + Data.sd.item[Data.i_LB_H2]])isEQ = true;
 			}
 			
 			

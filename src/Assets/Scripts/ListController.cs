@@ -303,14 +303,14 @@ public class ListController : MonoBehaviour {
 				int card_no = Data.mapdata.layer2_old.Get(Data.PosX,Data.PosY)-448;
 				//報酬処理
 				if((Data.sd.item[No] >= 99) && 
-					(!((No == 233) && (Data.sd.etc[6] < 10))) &&//上級存在
-					(!((No == 234) && (Data.sd.etc[7] < 10))) &&//上級存在
-					(!((No == 235) && (Data.sd.etc[8] < 10))) &&//上級存在
-					(!((No == 236) && (Data.sd.etc[9] < 10))) &&//上級存在
-					(!((No == 189) && (Data.sd.etc[10] < 10))) &&//上級存在
-					(!((No == 190) && (Data.sd.etc[11] < 10))) &&//上級存在
-					(!((No == 191) && (Data.sd.etc[12] < 10))) &&//上級存在
-					(!((No == 192) && (Data.sd.etc[13] < 10))) ){//上級存在
+					(!((No == Data.i_HP1) && (Data.sd.etc[6] < 10))) &&//上級存在
+					(!((No == Data.i_MP1) && (Data.sd.etc[7] < 10))) &&//上級存在
+					(!((No == Data.i_HP2) && (Data.sd.etc[8] < 10))) &&//上級存在
+					(!((No == Data.i_MP2) && (Data.sd.etc[9] < 10))) &&//上級存在
+					(!((No == Data.i_STR1) && (Data.sd.etc[10] < 10))) &&//上級存在
+					(!((No == Data.i_DEF1) && (Data.sd.etc[11] < 10))) &&//上級存在
+					(!((No == Data.i_STR2) && (Data.sd.etc[12] < 10))) &&//上級存在
+					(!((No == Data.i_DEF2) && (Data.sd.etc[13] < 10))) ){//上級存在
 					number = 0;
 				}else if(Data.GetFlag(8192+card_no+100) == 1){//ゴージャスやフリースキルなどを手に入れている
 					number = 4;
@@ -405,7 +405,7 @@ public class ListController : MonoBehaviour {
 						Data.is_posting = false;//Twitter投稿允許
 					}else{//偶数
 						//gold
-						int num = Data.eventroot.GoldRate()*9*(100+Data.sd.item[214]*5)/100;//429出るゴールド
+						int num = Data.eventroot.GoldRate()*9*(100+Data.sd.item[Data.i_BONUS2]*5)/100;//429出るゴールド
 						Data.sd.gold += (uint)num;
 						Data.ui.SetCoin();
 						Sound.PlaySe("money",-1);
@@ -565,8 +565,8 @@ public class ListController : MonoBehaviour {
 				num *= (uint)(Data.sd.TownShop[TownNo,TownNum]+1);
 			}
 			//商売人装備処理
-			if(Data.sd.item[215] > 0){
-				int r = Data.sd.item[215];
+			if(Data.sd.item[Data.i_SHOP1] > 0){
+				int r = Data.sd.item[Data.i_SHOP1];
 				if(r > 10){
 					r = 10;
 				}
@@ -589,8 +589,8 @@ public class ListController : MonoBehaviour {
 				num *=2;
 			}
 			//商売人装備処理
-			if(Data.sd.item[216] > 0){
-				int r = Data.sd.item[216];
+			if(Data.sd.item[Data.i_SHOP2] > 0){
+				int r = Data.sd.item[Data.i_SHOP2];
 				if(r > 10){
 					r = 10;
 				}

@@ -142,7 +142,7 @@ public class PlayerController : MonoBehaviour
 		if (Data.is_state == STATE.TOWN)
 		{
 			long ticks = DateTime.Now.Ticks;
-			int interval = 300 / (Data.sd.item[197] + 1);
+			int interval = 300 / (Data.sd.item[Data.i_TIME_HP] + 1);
 			if ((ticks - Data.sd.time) / 1000000L > interval)
 			{
 				if (Data.sd.hp < Data.sd.maxhp)
@@ -466,30 +466,30 @@ public class PlayerController : MonoBehaviour
 		{
 			Data.item_HitUp = 10;
 		}
-		else if (Data.sd.item[209] > 0 || Data.sd.item[211] > 0)
+		else if (Data.sd.item[Data.i_HP_STR] > 0 || Data.sd.item[Data.i_MHP_STR] > 0)
 		{
 			Data.item_HitUp = 0;
-			if (Data.sd.item[211] > 0 && Data.sd.maxhp == Data.sd.hp)
+			if (Data.sd.item[Data.i_MHP_STR] > 0 && Data.sd.maxhp == Data.sd.hp)
 			{
-				Data.item_HitUp = Data.sd.item[211] * 2;
+				Data.item_HitUp = Data.sd.item[Data.i_MHP_STR] * 2;
 			}
 			
-			if (Data.sd.item[209] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp)
+			if (Data.sd.item[Data.i_HP_STR] > 0 && Data.sd.maxhp * 0.3 >= Data.sd.hp)
 			{
-				Data.item_HitUp = Data.sd.item[209] * 2;
+				Data.item_HitUp = Data.sd.item[Data.i_HP_STR] * 2;
 			}
 		}
 		else
 		{
 			Data.item_HitUp = 0;
 		}
-		if (this.nComboNum >= 3 && Data.sd.item[237] > 0)
+		if (this.nComboNum >= 3 && Data.sd.item[Data.i_HIT_POW] > 0)
 		{
-			Data.item_HitUp += this.nComboNum / 3 + this.nComboNum * Data.sd.item[237] * 20 / 100;
+			Data.item_HitUp += this.nComboNum / 3 + this.nComboNum * Data.sd.item[Data.i_HIT_POW] * 20 / 100;
 		}
-		if (this.PowUpTime > 0f && this.PowUpType == 4 && Data.sd.item[242] > 0)
+		if (this.PowUpTime > 0f && this.PowUpType == 4 && Data.sd.item[Data.i_BST_POW] > 0)
 		{
-			Data.item_HitUp += 1 + Data.sd.item[242] / 2;
+			Data.item_HitUp += 1 + Data.sd.item[Data.i_BST_POW] / 2;
 		}
 		Vector2 stageMin = Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.13f, -Camera.main.transform.position.z));
 		Vector2 stageMax = Camera.main.ViewportToWorldPoint(new Vector3(0.95f, 0.82f, -Camera.main.transform.position.z));
@@ -562,13 +562,13 @@ public class PlayerController : MonoBehaviour
 		{
 			Data.hitsize = 0.15f;
 		}
-		if (this.PowUpTime > 0f && this.PowUpType == 4 && Data.sd.item[244] > 0)
+		if (this.PowUpTime > 0f && this.PowUpType == 4 && Data.sd.item[Data.i_BST_LEN] > 0)
 		{
-			Data.hitsize = this.hit_size + Data.sd.item[244] * 0.01f;
+			Data.hitsize = this.hit_size + Data.sd.item[Data.i_BST_LEN] * 0.01f;
 		}
-		if (this.isAttack && Data.sd.item[246] > 0)
+		if (this.isAttack && Data.sd.item[Data.i_REA_LEN] > 0)
 		{
-			Data.hitsize = this.hit_size + Data.sd.item[246] * 0.01f;
+			Data.hitsize = this.hit_size + Data.sd.item[Data.i_REA_LEN] * 0.01f;
 		}
 		if (this.skill_time > 0f)
 		{
@@ -665,9 +665,9 @@ public class PlayerController : MonoBehaviour
 				{
 					int skillLv = Data.SkillLv (Data.sd.equip [0]) - 1;
 					skillCost = Data.SkillCost (Data.csv_item[Data.sd.equip[0]].ETC);
-					if (Data.sd.item [212] > 0 && Data.sd.maxhp == Data.sd.hp)
+					if (Data.sd.item [Data.i_MHP_SKIL] > 0 && Data.sd.maxhp == Data.sd.hp)
 					{
-						skillCost -= Data.sd.item [212];
+						skillCost -= Data.sd.item [Data.i_MHP_SKIL];
 						if (skillCost <= 0)
 						{
 							skillCost = 1;
@@ -894,7 +894,7 @@ public class PlayerController : MonoBehaviour
 		if (this.doComboOk == 1)
 		{
 			this.doComboOk = 0;
-			this.fComboTime = 6f + Data.sd.item[239] * 0.5f;
+			this.fComboTime = 6f + Data.sd.item[Data.i_HIT_CAT] * 0.5f;
 			this.nComboNum++;
 			Data.ui.ComboText(this.nComboNum + " Hit");
 			Data.ui.ComboColor(1f);
@@ -953,9 +953,9 @@ public class PlayerController : MonoBehaviour
 				return;
 			}
 		}
-		if (Data.sd.item[210] > 0 && Data.sd.maxhp * 0.3f >= Data.sd.hp)
+		if (Data.sd.item[Data.i_HP_SKIL] > 0 && Data.sd.maxhp * 0.3f >= Data.sd.hp)
 		{
-			damage -= Data.sd.item[210];
+			damage -= Data.sd.item[Data.i_HP_SKIL];
 		}
 		if (damage <= 0)
 		{
@@ -965,9 +965,9 @@ public class PlayerController : MonoBehaviour
 		Time.timeScale = 0.5f;
 		damage_time = 0.7f;
 		muteki_time = 1.5f;
-		if (Data.sd.item[245] > 0)
+		if (Data.sd.item[Data.i_REA_TIME] > 0)
 		{
-			muteki_time = Data.sd.item[245] * 0.1f;
+			muteki_time = Data.sd.item[Data.i_REA_TIME] * 0.1f;
 		}
 		TimeScale_time = 0.7f;
 		Data.Bonus_DamageCount++;
@@ -1086,7 +1086,7 @@ public class PlayerController : MonoBehaviour
 		this.Def = Data.sd.def + (Data.csv_item[Data.sd.equip[0]].DEF * 5 + Data.csv_item[Data.sd.equip[1]].DEF * 5 + Data.csv_item[Data.sd.equip[2]].DEF * 5);
 		this.speed = Data.sd.spd + (Data.csv_item[Data.sd.equip[0]].SPD+ Data.csv_item[Data.sd.equip[1]].SPD+ Data.csv_item[Data.sd.equip[2]].SPD);
 		this.speed *= 0.65f;
-		this.magnet = 1.2f * (1f + Data.sd.item[208] * 0.3f);
+		this.magnet = 1.2f * (1f + Data.sd.item[Data.i_UP_COIN] * 0.3f);
 	}
 	#endregion
 }

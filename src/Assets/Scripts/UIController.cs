@@ -650,8 +650,8 @@ public class UIController : MonoBehaviour
 			Data.sol.intensity=1;
 			Data.effectroot.PlayEff_Bonus(Data.playercontroller.pos,421);
 			float ps_cost=4;
-			if(Data.sd.item[241]>0){
-				ps_cost+=Data.sd.item[241] * 0.15f;
+			if(Data.sd.item[Data.i_BST_TIME]>0){
+				ps_cost+=Data.sd.item[Data.i_BST_TIME] * 0.15f;
 			}
 			Data.playercontroller.skill_time=Data.playercontroller.PowUpTime=ps_cost;
 			Data.playercontroller.PowUpType=4;
@@ -1303,53 +1303,53 @@ public class UIController : MonoBehaviour
 				Data.sd.item[Data.sd.equip[2]]+=1;
 			}
 			if(Data.csv_item[Data.sd.equip[0]].TYPE==0){
-				UP_WS = (UP_WS + Data.sd.item[225]%2)%2;
+				UP_WS = (UP_WS + Data.sd.item[Data.i_UP_WS]%2)%2;
 			}
 			if(Data.csv_item[Data.sd.equip[0]].TYPE==1){
-				UP_WB = (UP_WB + Data.sd.item[226]%2)%2;
+				UP_WB = (UP_WB + Data.sd.item[Data.i_UP_WB]%2)%2;
 			}	
 			if(Data.csv_item[Data.sd.equip[0]].TYPE==2){
-				UP_WL= (UP_WL + Data.sd.item[227]%2)%2;
+				UP_WL= (UP_WL + Data.sd.item[Data.i_UP_WL]%2)%2;
 			}	
 			if(Data.csv_item[Data.sd.equip[0]].TYPE==3){
-				UP_WR = (UP_WR + Data.sd.item[228]%2)%2;
+				UP_WR = (UP_WR + Data.sd.item[Data.i_UP_WR]%2)%2;
 			}	
 			if(Data.csv_item[Data.sd.equip[1]].TYPE==10){
-				UP_A1=(UP_A1+ Data.sd.item[229]%2)%2;
+				UP_A1=(UP_A1+ Data.sd.item[Data.i_UP_A1]%2)%2;
 			}	
 			if(Data.csv_item[Data.sd.equip[1]].TYPE==11){
-				UP_A2= (UP_A2+Data.sd.item[231]%2)%2;
+				UP_A2= (UP_A2+Data.sd.item[Data.i_UP_A2]%2)%2;
 			}	
 			if(Data.csv_item[Data.sd.equip[2]].TYPE==20){
-				UP_H1= (UP_H1+Data.sd.item[230]%2)%2;
+				UP_H1= (UP_H1+Data.sd.item[Data.i_UP_H1]%2)%2;
 			}	
 			if(Data.csv_item[Data.sd.equip[2]].TYPE==21){
-				UP_H2= (UP_H2+Data.sd.item[232]%2)%2;
+				UP_H2= (UP_H2+Data.sd.item[Data.i_UP_H2]%2)%2;
 			}	
 			
 			if(Data.csv_item[Data.sd.equip[0]].TYPE==0){
-				Data.sd.item[Data.sd.equip[0]]+= (byte)((Data.sd.item[225]/2) + UP_WS);
+				Data.sd.item[Data.sd.equip[0]]+= (byte)((Data.sd.item[Data.i_UP_WS]/2) + UP_WS);
 			}
 			if(Data.csv_item[Data.sd.equip[0]].TYPE==1){
-				Data.sd.item[Data.sd.equip[0]]+= (byte)((Data.sd.item[226]/2) +UP_WB);
+				Data.sd.item[Data.sd.equip[0]]+= (byte)((Data.sd.item[Data.i_UP_WB]/2) +UP_WB);
 			}	
 			if(Data.csv_item[Data.sd.equip[0]].TYPE==2){
-				Data.sd.item[Data.sd.equip[0]]+= (byte)((Data.sd.item[227]/2) +UP_WL);
+				Data.sd.item[Data.sd.equip[0]]+= (byte)((Data.sd.item[Data.i_UP_WL]/2) +UP_WL);
 			}	
 			if(Data.csv_item[Data.sd.equip[0]].TYPE==3){
-				Data.sd.item[Data.sd.equip[0]]+= (byte)((Data.sd.item[228]/2) +UP_WR);
+				Data.sd.item[Data.sd.equip[0]]+= (byte)((Data.sd.item[Data.i_UP_WR]/2) +UP_WR);
 			}	
 			if(Data.csv_item[Data.sd.equip[1]].TYPE==10){
-				Data.sd.item[Data.sd.equip[1]]+= (byte)((Data.sd.item[229]/2) +UP_A1);
+				Data.sd.item[Data.sd.equip[1]]+= (byte)((Data.sd.item[Data.i_UP_A1]/2) +UP_A1);
 			}	
 			if(Data.csv_item[Data.sd.equip[1]].TYPE==11){
-				Data.sd.item[Data.sd.equip[1]]+= (byte)((Data.sd.item[231]/2) +UP_A2);
+				Data.sd.item[Data.sd.equip[1]]+= (byte)((Data.sd.item[Data.i_UP_A2]/2) +UP_A2);
 			}	
 			if(Data.csv_item[Data.sd.equip[2]].TYPE==20){
-				Data.sd.item[Data.sd.equip[2]]+= (byte)((Data.sd.item[230]/2) +UP_H1);
+				Data.sd.item[Data.sd.equip[2]]+= (byte)((Data.sd.item[Data.i_UP_H1]/2) +UP_H1);
 			}	
 			if(Data.csv_item[Data.sd.equip[2]].TYPE==21){
-				Data.sd.item[Data.sd.equip[2]]+= (byte)((Data.sd.item[232]/2) +UP_H2);
+				Data.sd.item[Data.sd.equip[2]]+= (byte)((Data.sd.item[Data.i_UP_H2]/2) +UP_H2);
 			}	
 
 		}
@@ -1360,50 +1360,50 @@ public class UIController : MonoBehaviour
 				Data.e0[i]=100;
 			}
 		}
-		if(Data.csv_item[Data.sd.equip[0]].TYPE==0 && Data.sd.item[Data.sd.equip[0]] >= Data.EQ_EXP2[1+Data.sd.item[217]] ){
-			Data.sd.item[Data.sd.equip[0]]=Data.EQ_EXP2[1+Data.sd.item[217]];
+		if(Data.csv_item[Data.sd.equip[0]].TYPE==0 && Data.sd.item[Data.sd.equip[0]] >= Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_WS]] ){
+			Data.sd.item[Data.sd.equip[0]]=Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_WS]];
 			if(Data.e0[0] != 100){
 				Data.e0[0]=101;
 			}
 		}
-		if(Data.csv_item[Data.sd.equip[0]].TYPE==1 && Data.sd.item[Data.sd.equip[0]] >= Data.EQ_EXP2[1+Data.sd.item[218]] ){
-			Data.sd.item[Data.sd.equip[0]]=Data.EQ_EXP2[1+Data.sd.item[218]];
+		if(Data.csv_item[Data.sd.equip[0]].TYPE==1 && Data.sd.item[Data.sd.equip[0]] >= Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_WB]] ){
+			Data.sd.item[Data.sd.equip[0]]=Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_WB]];
 			if(Data.e0[0] != 100){
 				Data.e0[0]=101;
 			}
 		}
-		if(Data.csv_item[Data.sd.equip[0]].TYPE==2 && Data.sd.item[Data.sd.equip[0]] >= Data.EQ_EXP2[1+Data.sd.item[219]] ){
-			Data.sd.item[Data.sd.equip[0]]=Data.EQ_EXP2[1+Data.sd.item[219]];
+		if(Data.csv_item[Data.sd.equip[0]].TYPE==2 && Data.sd.item[Data.sd.equip[0]] >= Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_WL]] ){
+			Data.sd.item[Data.sd.equip[0]]=Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_WL]];
 			if(Data.e0[0] != 100){
 				Data.e0[0]=101;
 			}
 		}
-		if(Data.csv_item[Data.sd.equip[0]].TYPE==3 && Data.sd.item[Data.sd.equip[0]] >= Data.EQ_EXP2[1+Data.sd.item[220]] ){
-			Data.sd.item[Data.sd.equip[0]]=Data.EQ_EXP2[1+Data.sd.item[220]];
+		if(Data.csv_item[Data.sd.equip[0]].TYPE==3 && Data.sd.item[Data.sd.equip[0]] >= Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_WR]] ){
+			Data.sd.item[Data.sd.equip[0]]=Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_WR]];
 			if(Data.e0[0] != 100){
 				Data.e0[0]=101;
 			}
 		}
-		if(Data.csv_item[Data.sd.equip[1]].TYPE==10 && Data.sd.item[Data.sd.equip[1]] >= Data.EQ_EXP2[1+Data.sd.item[221]] ){
-			Data.sd.item[Data.sd.equip[1]]=Data.EQ_EXP2[1+Data.sd.item[221]];
+		if(Data.csv_item[Data.sd.equip[1]].TYPE==10 && Data.sd.item[Data.sd.equip[1]] >= Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_A1]] ){
+			Data.sd.item[Data.sd.equip[1]]=Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_A1]];
 			if(Data.e0[1] != 100){
 				Data.e0[1]=101;
 			}
 		}
-		if(Data.csv_item[Data.sd.equip[1]].TYPE==11 && Data.sd.item[Data.sd.equip[1]] >= Data.EQ_EXP2[1+Data.sd.item[222]] ){
-			Data.sd.item[Data.sd.equip[1]]=Data.EQ_EXP2[1+Data.sd.item[222]];
+		if(Data.csv_item[Data.sd.equip[1]].TYPE==11 && Data.sd.item[Data.sd.equip[1]] >= Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_A2]] ){
+			Data.sd.item[Data.sd.equip[1]]=Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_A2]];
 			if(Data.e0[1] != 100){
 				Data.e0[1]=101;
 			}
 		}
-		if(Data.csv_item[Data.sd.equip[2]].TYPE==20 && Data.sd.item[Data.sd.equip[2]] >= Data.EQ_EXP2[1+Data.sd.item[223]] ){
-			Data.sd.item[Data.sd.equip[2]]=Data.EQ_EXP2[1+Data.sd.item[223]];
+		if(Data.csv_item[Data.sd.equip[2]].TYPE==20 && Data.sd.item[Data.sd.equip[2]] >= Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_H1]] ){
+			Data.sd.item[Data.sd.equip[2]]=Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_H1]];
 			if(Data.e0[2] != 100){
 				Data.e0[2]=101;
 			}
 		}
-		if(Data.csv_item[Data.sd.equip[2]].TYPE==21 && Data.sd.item[Data.sd.equip[2]] >= Data.EQ_EXP2[1+Data.sd.item[224]] ){
-			Data.sd.item[Data.sd.equip[2]]=Data.EQ_EXP2[1+Data.sd.item[224]];
+		if(Data.csv_item[Data.sd.equip[2]].TYPE==21 && Data.sd.item[Data.sd.equip[2]] >= Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_H2]] ){
+			Data.sd.item[Data.sd.equip[2]]=Data.EQ_EXP2[1+Data.sd.item[Data.i_LB_H2]];
 			if(Data.e0[2] != 100){
 				Data.e0[2]=101;
 			}

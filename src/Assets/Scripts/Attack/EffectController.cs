@@ -501,7 +501,7 @@ public class EffectController : MonoBehaviour
 			chip_S = -1;
 			mySpriteRenderer.material = Data.ui.material_hutuu;
 			mySpriteRenderer.sprite = Data.item_sprites[124];
-			breakPow = 100 + 20 * Data.sd.item[240];
+			breakPow = 100 + 20 * Data.sd.item[Data.i_HIT_CAT2];
 			break;
 		case EFF_MOVE.SWORD_ATTACK:
 			scl.y *= 1.5f;
